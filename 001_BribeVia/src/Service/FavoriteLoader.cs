@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using BribeVia.Service;
+using Newtonsoft.Json.Linq;
+using BribeVia.Repository;
+using Newtonsoft.Json;
+using System.Linq;
+
+namespace BribeVia.Service
+{
+    /// <summary>
+    /// Pages through a user's favourites, which mix outfits and products in one list.
+    /// </summary>
+    public class FavoriteLoader
+    {
+        string _url = null;
+        User _user = null;
+
+        public List<object> ItemCards
+        {
+            get;
+            private set;
+        }
+
+        public bool CanLoadMoreItems
+        {
+            get;
+            private set;
+        }
+
+        public bool IsBusy
+        {
+            get;
+            set;
+        }
+
+        public int CurrentPageValue
+        {
+            get;
+            set;
+        }
+
+        public FavoriteLoader(User u)
+        {
+            _user = u;
+            // Starts at -1 because each load increments first, so the first request asks for page
+            // 0.
+            CurrentPageValue = -1;
+            CanLoadMoreItems = true;
+            ItemCards = new List<object>();
+        }
+
+        public async Task LoadMoreItems(int itemsPerPage)
+        {
+			try
+			{
+				_url = "user/" + _user.Id.ToString() + "/favorites" + "?limit=" + itemsPerPage.ToString() +
+			"&page=" + ++CurrentPageValue;
+				IsBusy = true;
+				// A null download makes Parse throw, so the catch is reached while IsBusy is still
+				// true.
+				JObject holder = JObject.Parse(await Util.DownloadItems(_url));
+				IList<JToken> results = holder["favorites_objects"].Children().ToList();
+				foreach (JToken item in results)
+				{
+					// Only products carry an "asin" field; items without one are read as outfits.
+					Newtonsoft.Json.Linq.JToken asinToken = item["asin"];
+					if (asinToken == null)
+					{
+						ItemCards.Add(JsonConvert.DeserializeObject<Outfit>(item.ToString()));
+					}
+					else
+					{
+						ItemCards.Add(JsonConvert.DeserializeObject<ProductItem>(item.ToString()));
+					}
+				}
+				// Set to false after any successful load, so only one page is ever fetched.
+				CanLoadMoreItems = false;
+				IsBusy = false;
+			}catch(Exception ex)
+			{
+			}
+        }
+    }
+}
