@@ -19,6 +19,10 @@ namespace BribeVia
         {
             get
             {
+                // BRIBEVIA_BASE_URL, when set, points the app at another server (e.g. one on this machine).
+                var baseUrl = Environment.GetEnvironmentVariable("BRIBEVIA_BASE_URL");
+                if (!string.IsNullOrEmpty(baseUrl))
+                    return baseUrl;
                 if (InProd == false)
                     return "https://dev.closetapp.example/";
                 else
