@@ -183,9 +183,9 @@ namespace BribeVia.Droid.Services
 
             var random = new Random();
 
-            // Next(Count - 1) yields 0..Count-2; with 36 outfits the index is 0..34. With no
-            // outfits, Next(-1) throws, and the caller catches it.
-            return oufitsLoader.Outfits[random.Next(oufitsLoader.Outfits.Count - 1)];
+            // Next(Count) yields 0..Count-1, so any outfit of the page can be picked. With no
+            // outfits the index is out of range, and the caller catches it.
+            return oufitsLoader.Outfits[random.Next(oufitsLoader.Outfits.Count)];
         }
 	}
 }
