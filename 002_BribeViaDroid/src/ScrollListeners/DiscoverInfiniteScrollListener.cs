@@ -1,0 +1,33 @@
+using System;
+using System.Threading.Tasks;
+using Android.Support.V7.Widget;
+using BribeVia.Droid.Adapters;
+using BribeVia.Service;
+
+namespace BribeVia.Droid.ScrollListeners
+{
+    // Asks the discover loader for the next page near the end of the grid.
+    public class DiscoverInfiniteScrollListener : InfiniteScrollListener
+    {
+        private readonly DiscoverLoader _mySimpleItemLoader;
+
+        public DiscoverInfiniteScrollListener(
+            DiscoverLoader mySimpleItemLoader,
+            DiscoverRecycleAdapter myRecyclerAdapter,
+            StaggeredGridLayoutManager staggeredGridLayoutManager,
+            int itemsPerPage,
+            Action moreItemsLoadedCallback)
+            : base(myRecyclerAdapter, staggeredGridLayoutManager, itemsPerPage, moreItemsLoadedCallback)
+        {
+            _mySimpleItemLoader = mySimpleItemLoader;
+        }
+
+        protected override bool CanLoadMoreItems => _mySimpleItemLoader.CanLoadMoreItems && !_mySimpleItemLoader.IsBusy;
+
+        protected override Task LoadMoreItems(int itemsPerPage)
+        {
+            _mySimpleItemLoader.IsBusy = true;
+            return _mySimpleItemLoader.LoadMoreItems(itemsPerPage);
+        }
+    }
+}
