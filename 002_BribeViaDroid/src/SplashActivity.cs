@@ -21,9 +21,9 @@ namespace BribeVia.Droid
     {
         static readonly string Tag = "X:" + typeof(SplashActivity).Name;
         
-        public override void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState)
+        protected override void OnCreate(Bundle savedInstanceState)
         {
-            base.OnCreate(savedInstanceState, persistentState);
+            base.OnCreate(savedInstanceState);
 
             // Logs every extra, which includes push payload fields when the app is opened from a
             // notification.
