@@ -31,7 +31,7 @@ namespace Android.OS
         public ICollection<string> KeySet() => Map.Keys;
     }
 
-    public enum BuildVersionCodes { O = 26, P = 28 }
+    public enum BuildVersionCodes { P = 28 }
 
     public static class Build
     {
@@ -50,14 +50,6 @@ namespace Android.Util
 {
     public interface IAttributeSet { }
 
-    public static class Log
-    {
-        public static int Debug(string tag, string msg) => Device.Log('D', tag, msg);
-        public static int Debug(string tag, string format, params object[] args) => Device.Log('D', tag, string.Format(format, args));
-        public static int Info(string tag, string msg) => Device.Log('I', tag, msg);
-        public static int Info(string tag, string format, params object[] args) => Device.Log('I', tag, string.Format(format, args));
-    }
-
     public class AndroidRuntimeException : Java.Lang.RuntimeException
     {
         public AndroidRuntimeException(string message) : base(message) { }
@@ -69,18 +61,14 @@ namespace Android.Net
     public class Uri : Java.Lang.Object
     {
         readonly string _s;
-        Uri(string s) { _s = s; }
-        public static Uri Parse(string uriString) => new Uri(uriString);
+        internal Uri(string s) { _s = s; }
         public override string ToString() => _s;
     }
 }
 
 namespace Android.Text
 {
-    public static class TextUtils
-    {
-        public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
-    }
+    public static class TextUtils { }
 }
 
 namespace Android.Content.PM
@@ -95,7 +83,6 @@ namespace Android.Content.Res
     public class Resources : Java.Lang.Object
     {
         internal static readonly Resources Instance = new Resources();
-        public string GetString(int id) => AppRes.String(id);
 
         public class NotFoundException : Java.Lang.RuntimeException
         {
@@ -107,7 +94,7 @@ namespace Android.Content.Res
 namespace Android.Content
 {
     [Flags]
-    public enum ActivityFlags { GrantReadUriPermission = 1, ClearTask = 0x8000, ClearTop = 0x4000000, NewTask = 0x10000000 }
+    public enum ActivityFlags { GrantReadUriPermission = 1, NewTask = 0x10000000 }
 
     public enum FileCreationMode { Private = 0 }
 
@@ -121,7 +108,6 @@ namespace Android.Content
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => Prefs.Get(name);
         public Resources Resources => Resources.Instance;
         public Context ApplicationContext => App.Application.Context;
-        public string GetString(int resId) => AppRes.String(resId);
         public Java.IO.File FilesDir => Dir("files");
         public Java.IO.File GetExternalFilesDir(string type) => Dir(Path.Combine("external", type ?? ""));
 
@@ -170,7 +156,6 @@ namespace Android.Content
     public interface ISharedPreferences
     {
         ISharedPreferencesEditor Edit();
-        long GetLong(string key, long defValue);
     }
 
     public interface ISharedPreferencesEditor
@@ -202,7 +187,6 @@ namespace Android.Content
         }
 
         public ISharedPreferencesEditor Edit() => new Editor(this);
-        public long GetLong(string key, long defValue) { lock (_map) return _map.TryGetValue(key, out var v) ? (long)v : defValue; }
 
         sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
         {
@@ -256,7 +240,6 @@ namespace Android.App
         public Activity() { Decor = new FrameLayout(this); }
 
         public Intent Intent { get; set; }
-        public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public MenuInflater MenuInflater => new MenuInflater();
         internal virtual IMenu OptionsMenu => _menu ??= new Menu();
 
@@ -264,9 +247,6 @@ namespace Android.App
         protected internal virtual void OnStart() { }
         protected internal virtual void OnPostCreate(Bundle savedInstanceState) { }
         protected internal virtual void OnResume() { }
-        protected internal virtual void OnPause() { }
-        protected internal virtual void OnStop() { }
-        protected internal virtual void OnDestroy() { }
         protected internal virtual void OnNewIntent(Intent intent) { }
         protected internal virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
@@ -275,7 +255,7 @@ namespace Android.App
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void Finish() => Device.Finish(this);
         public void RunOnUiThread(Action action) => Device.Ui(action);
-        public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.Inflate(layoutResID, null));
+        public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(this).Inflate(layoutResID, null));
 
         public void SetContentView(View view)
         {

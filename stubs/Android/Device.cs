@@ -35,7 +35,7 @@ namespace Android.StandIn
         static readonly HashSet<string> Channels = new HashSet<string>();
         static readonly List<Work> Works = new List<Work>();
         static readonly Dictionary<string, string> Uris = new Dictionary<string, string>();
-        internal static readonly List<Activity> Stack = new List<Activity>();
+        static readonly List<Activity> Stack = new List<Activity>();
         static BlockingCollection<Action> _queue;
         static Thread _ui;
         static TextWriter _out;
@@ -47,7 +47,7 @@ namespace Android.StandIn
         internal static string Folder;
 
         public static DateTimeOffset Now => DateTimeOffset.UtcNow + _offset;
-        internal static Activity Top => Stack.LastOrDefault();
+        static Activity Top => Stack.LastOrDefault();
 
         // Starts the app's launcher activity; the device's output goes to screen (default: standard output, the app's console then goes to the log).
         public static void Launch(Assembly app, TextWriter screen = null)
@@ -214,11 +214,10 @@ namespace Android.StandIn
                 _out.WriteLine(s);
         }
 
-        internal static int Log(char level, string tag, string message)
+        internal static void Log(char level, string tag, string message)
         {
             lock (Lock)
                 Console.Error.WriteLine($"{level}/{tag}: {message}");
-            return 0;
         }
 
         internal static void RequestLayout()
@@ -268,9 +267,6 @@ namespace Android.StandIn
                 _chooser = intent;
                 return;
             }
-            if (intent.Flags.HasFlag(ActivityFlags.NewTask | ActivityFlags.ClearTask))
-                foreach (var old in Stack.ToList())
-                    Remove(old);
             var top = Top;
             var a = (Activity)Activator.CreateInstance(intent.Component);
             a.Intent = intent;
@@ -300,7 +296,6 @@ namespace Android.StandIn
             if (a == null || !a.Resumed)
                 return;
             a.Resumed = false;
-            a.OnPause();
         }
 
         static void Resume(Activity a)
@@ -321,7 +316,6 @@ namespace Android.StandIn
             if (!a.Started)
                 return;
             a.Started = false;
-            a.OnStop();
             a.OnSaveInstanceState(new Android.OS.Bundle());
         }
 
@@ -342,7 +336,6 @@ namespace Android.StandIn
             if (wasTop && Top != null)
                 Resume(Top);
             Stop(a);
-            a.OnDestroy();
         }
 
         static void Back()
@@ -381,11 +374,11 @@ namespace Android.StandIn
 
         static IEnumerable<View> OpenDrawers(Activity a) => All(a.Decor).OfType<DrawerLayout>().SelectMany(d => d.Open).ToList();
 
-        // What the user can touch: the dialog on top, else an open drawer, else the activity.
+        // What the user can touch: the dialog on top, else an open drawer, else the activity (nothing under the chooser).
         static View Front()
         {
             var a = Top;
-            return a == null ? null : a.Dialogs.Count > 0 ? a.Dialogs[^1].Content : OpenDrawers(a).FirstOrDefault() ?? a.Decor;
+            return a == null || _chooser != null ? null : a.Dialogs.Count > 0 ? a.Dialogs[^1].Content : OpenDrawers(a).FirstOrDefault() ?? a.Decor;
         }
 
         static T Find<T>(string name) where T : View
@@ -491,7 +484,7 @@ namespace Android.StandIn
             var uri = $"content://{authority}/{Path.GetRelativePath(Folder, path).Replace('\\', '/')}";
             lock (Lock)
                 Uris[uri] = path;
-            return Android.Net.Uri.Parse(uri);
+            return new Android.Net.Uri(uri);
         }
 
         static string Chooser()

@@ -14,13 +14,8 @@ namespace Java.Lang
         public override string ToString() => _value?.ToString() ?? base.ToString();
 
         public static implicit operator Object(int value) => new Object { _value = value };
-        public static implicit operator Object(long value) => new Object { _value = value };
-        public static implicit operator Object(bool value) => new Object { _value = value };
         public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static explicit operator int(Object value) => (int)value._value;
-        public static explicit operator long(Object value) => Convert.ToInt64(value._value);
-        public static explicit operator bool(Object value) => (bool)value._value;
-        public static explicit operator string(Object value) => value?.ToString();
     }
 
     public sealed class String : Object, ICharSequence

@@ -126,8 +126,6 @@ namespace Microsoft.AppCenter.Crashes
 {
     public class ErrorReport
     {
-        internal ErrorReport(Exception e) { Exception = e; }
-        public Exception Exception { get; }
     }
 
     public class ErrorAttachmentLog
@@ -147,7 +145,7 @@ namespace Microsoft.AppCenter.Crashes
         {
             if (!AppCenter.Started)
                 return;
-            var attachments = GetErrorAttachments?.Invoke(new ErrorReport(e)) ?? Enumerable.Empty<ErrorAttachmentLog>();
+            var attachments = GetErrorAttachments?.Invoke(new ErrorReport()) ?? Enumerable.Empty<ErrorAttachmentLog>();
             Device.Log('I', "AppCenterCrashes", "Crash report: " + e.GetType().FullName + string.Concat(attachments.Select(a => $", {a.FileName} ({a.Text.Length} chars)")));
         }
     }

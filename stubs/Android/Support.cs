@@ -25,7 +25,7 @@ namespace Android.Support.V4.App
         public Context Context => Activity;
         public FragmentManager FragmentManager { get; internal set; }
         public Bundle Arguments { get; set; }
-        public View View { get; internal set; }
+        internal View View;
 
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
@@ -132,11 +132,12 @@ namespace Android.Support.V4.App
         protected FragmentPagerAdapter(FragmentManager fm) { _fm = fm; }
 
         public abstract Fragment GetItem(int position);
+        public virtual long GetItemId(int position) => position;
 
         // As on the phone: a fragment already made for this pager and position is attached again.
         public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
         {
-            var tag = $"android:switcher:{container.Id}:{position}";
+            var tag = $"android:switcher:{container.Id}:{GetItemId(position)}";
             var f = _fm.FindFragmentByTag(tag);
             if (f == null)
                 _fm.Tagged[tag] = f = GetItem(position);
@@ -356,7 +357,6 @@ namespace Android.Support.V4.Widget
             void OnDrawerClosed(View drawerView);
             void OnDrawerOpened(View drawerView);
             void OnDrawerSlide(View drawerView, float slideOffset);
-            void OnDrawerStateChanged(int newState);
         }
 
         public void AddDrawerListener(IDrawerListener listener) => _listeners.Add(listener);
@@ -447,7 +447,6 @@ namespace Android.Support.V7.App
         public virtual void OnDrawerOpened(Android.Views.View drawerView) { }
         public virtual void OnDrawerClosed(Android.Views.View drawerView) { }
         public virtual void OnDrawerSlide(Android.Views.View drawerView, float slideOffset) { }
-        public virtual void OnDrawerStateChanged(int newState) { }
         public void SyncState() { }
         public void OnConfigurationChanged(Configuration newConfig) { }
 
@@ -549,7 +548,7 @@ namespace Android.Support.V7.Widget
                 if (attach)
                 {
                     AddView(_holders[i].ItemView, i);
-                    ChildViewAttachedToWindow?.Invoke(this, new ChildViewAttachedToWindowEventArgs(_holders[i].ItemView));
+                    ChildViewAttachedToWindow?.Invoke(this, new ChildViewAttachedToWindowEventArgs());
                 }
             }
         }
@@ -584,8 +583,8 @@ namespace Android.Support.V7.Widget
         public abstract class ViewHolder : Java.Lang.Object
         {
             internal int ItemViewType;
+            internal readonly View ItemView;
             protected ViewHolder(View itemView) { ItemView = itemView; }
-            public View ItemView { get; }
             public int AdapterPosition { get; internal set; } = -1;
         }
 
@@ -599,11 +598,7 @@ namespace Android.Support.V7.Widget
             public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
         }
 
-        public class ChildViewAttachedToWindowEventArgs : EventArgs
-        {
-            public ChildViewAttachedToWindowEventArgs(View view) { View = view; }
-            public View View { get; }
-        }
+        public class ChildViewAttachedToWindowEventArgs : EventArgs { }
     }
 
     public class LinearLayoutManager : RecyclerView.LayoutManager

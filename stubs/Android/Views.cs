@@ -27,7 +27,6 @@ namespace Android.Views
         internal bool NeedsLayout = true;
 
         public View(Context context) { Context = context; }
-        public View(Context context, IAttributeSet attrs) : this(context) { }
 
         public Context Context { get; }
         public int Id { get; set; }
@@ -51,13 +50,7 @@ namespace Android.Views
 
         public T FindViewById<T>(int id) where T : View => (T)Find(id);
 
-        public bool Post(Action action)
-        {
-            Device.Post(action);
-            return true;
-        }
-
-        public void RequestLayout()
+        internal void RequestLayout()
         {
             NeedsLayout = true;
             Device.RequestLayout();
@@ -81,11 +74,9 @@ namespace Android.Views
         internal readonly List<View> Children = new List<View>();
 
         public ViewGroup(Context context) : base(context) { }
-        public ViewGroup(Context context, IAttributeSet attrs) : base(context) { }
 
         public int ChildCount => Children.Count;
         public void AddView(View child) => AddView(child, -1);
-        public void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
 
         public void AddView(View child, int index, LayoutParams @params)
         {
@@ -201,7 +192,6 @@ namespace Android.Widget
     {
         bool _checked;
         public CompoundButton(Context context) : base(context) { }
-        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
         public bool Checked
         {
@@ -214,7 +204,6 @@ namespace Android.Widget
                 if (value && this is RadioButton && Host is RadioGroup g)
                     foreach (var r in g.Children.OfType<RadioButton>().Where(r => r != this))
                         r.Checked = false;
-                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
             }
         }
 
@@ -226,12 +215,6 @@ namespace Android.Widget
         }
 
         internal override string Describe() => (base.Describe() + (Checked ? " [x]" : " [ ]")).Trim();
-
-        public class CheckedChangeEventArgs : EventArgs
-        {
-            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-            public bool IsChecked { get; }
-        }
     }
 
     public class CheckBox : CompoundButton
