@@ -106,6 +106,8 @@ namespace Android.StandIn
         {
             var all = string.Join(" ", a);
             var but = string.Join(" ", a.Take(a.Length - 1));
+            if (a.Length == 0 && !(command is "screen" or "back" or "notification"))
+                command = "";
             switch (command)
             {
                 case "screen":
@@ -131,15 +133,15 @@ namespace Android.StandIn
                 case "back":
                     Back();
                     break;
-                case "time":
-                    _offset += TimeSpan.FromHours(double.Parse(all.Trim('+', 'h')));
+                case "time" when double.TryParse(all.Trim('+', 'h'), out var hours):
+                    _offset += TimeSpan.FromHours(hours);
                     RunDue();
                     break;
                 case "notification":
                     TapNotification();
                     break;
                 default:
-                    Print("unknown command: " + command);
+                    Print("unknown command");
                     break;
             }
         }
