@@ -140,12 +140,15 @@ namespace Microsoft.AppCenter.Crashes
     {
         public static GetErrorAttachmentsCallback GetErrorAttachments { get; set; }
 
-        // The crash report, kept in the device log with its attachments instead of being sent.
+        // The crash report, kept in the device log and its attachments in <files dir>/error instead of being sent.
         internal static void Report(Exception e)
         {
             if (!AppCenter.Started)
                 return;
             var attachments = GetErrorAttachments?.Invoke(new ErrorReport()) ?? Enumerable.Empty<ErrorAttachmentLog>();
+            var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.Context.FilesDir.AbsolutePath, "error")).FullName;
+            foreach (var a in attachments)
+                System.IO.File.WriteAllText(System.IO.Path.Combine(dir, a.FileName), a.Text);
             Device.Log('I', "AppCenterCrashes", "Crash report: " + e.GetType().FullName + string.Concat(attachments.Select(a => $", {a.FileName} ({a.Text.Length} chars)")));
         }
     }
