@@ -13,6 +13,7 @@ namespace BribeVia.Droid.Adapters
         public DiscoverRecycleAdapter(DiscoverLoader loader)
         {
             _loader = loader;
+            Constants.OsApi.UserProfileChanged += (sender, e) => NotifyDataSetChanged();
         }
 
         Outfit OutfitAt(int position) => _loader.ItemCards[position].ToObject<Outfit>();

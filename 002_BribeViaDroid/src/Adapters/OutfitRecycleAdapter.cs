@@ -17,6 +17,8 @@ namespace BribeVia.Droid.Adapters
         public OutfitRecycleAdapter(OutfitLoader outfitLoader)
         {
             OutfitLoader = outfitLoader;
+            // Cards drawn before the profile's favourites arrive are drawn again with their hearts.
+            Constants.OsApi.UserProfileChanged += (sender, e) => NotifyDataSetChanged();
         }
 
         public override int ItemCount => OutfitLoader.Outfits.Count;
