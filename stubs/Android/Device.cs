@@ -567,24 +567,36 @@ namespace Android.StandIn
                     w.Due = Now + w.Every;
             }
             foreach (var w in due)
+                OnWorkThread(() => ((Worker)Activator.CreateInstance(w.Worker, Application.Context, new WorkerParameters())).DoWork());
+        }
+
+        // Runs on a pool thread whose awaits continue on the pool through WorkContext, each counted as running work.
+        static void OnWorkThread(Action action)
+        {
+            Interlocked.Increment(ref _running);
+            ThreadPool.QueueUserWorkItem(_ =>
             {
-                Interlocked.Increment(ref _running);
-                Task.Run(() =>
+                SynchronizationContext.SetSynchronizationContext(new WorkContext());
+                try
                 {
-                    try
-                    {
-                        ((Worker)Activator.CreateInstance(w.Worker, Application.Context, new WorkerParameters())).DoWork();
-                    }
-                    catch (Exception e)
-                    {
-                        Log('E', "WorkerWrapper", e.ToString());
-                    }
-                    finally
-                    {
-                        Interlocked.Decrement(ref _running);
-                    }
-                });
-            }
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Log('E', "WorkerWrapper", e.ToString());
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    Interlocked.Decrement(ref _running);
+                }
+            });
+        }
+
+        sealed class WorkContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => OnWorkThread(() => d(state));
+            public override SynchronizationContext CreateCopy() => this;
         }
 
         sealed class UiContext : SynchronizationContext
