@@ -27,7 +27,7 @@ namespace BribeVia.Droid.ScrollListeners
         // True when the loader has more pages and is not loading one.
         protected abstract bool CanLoadMoreItems { get; }
 
-        // Marks the loader busy, then loads the next page.
+        // Loads the next page; the loader marks itself busy before its first await.
         protected abstract Task LoadMoreItems(int itemsPerPage);
 
         public override async void OnScrolled(RecyclerView recyclerView, int dx, int dy)

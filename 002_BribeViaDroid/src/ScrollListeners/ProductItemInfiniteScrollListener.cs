@@ -24,10 +24,6 @@ namespace BribeVia.Droid.ScrollListeners
 
         protected override bool CanLoadMoreItems => _mySimpleItemLoader.CanLoadMoreItems && !_mySimpleItemLoader.IsBusy;
 
-        protected override Task LoadMoreItems(int itemsPerPage)
-        {
-            _mySimpleItemLoader.IsBusy = true;
-            return _mySimpleItemLoader.LoadMoreItems(itemsPerPage);
-        }
+        protected override Task LoadMoreItems(int itemsPerPage) => _mySimpleItemLoader.LoadMoreItems(itemsPerPage);
     }
 }
