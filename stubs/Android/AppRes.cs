@@ -25,10 +25,6 @@ namespace Android.StandIn
 
         internal static void Load(Assembly app)
         {
-            Names.Clear();
-            Ids.Clear();
-            Values.Clear();
-            Arrays.Clear();
             var resource = app.GetTypes().First(t => t.Name == "Resource" && !t.IsNested);
             foreach (var kind in resource.GetNestedTypes())
                 foreach (var f in kind.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.IsLiteral && f.FieldType == typeof(int)))

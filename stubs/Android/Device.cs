@@ -42,35 +42,23 @@ namespace Android.StandIn
         static Intent _chooser;
         static TimeSpan _offset;
         static int _pending, _layout, _running;
-        static IDisposable _watch;
         internal static int Ops, Http;
         internal static string Folder;
 
         public static DateTimeOffset Now => DateTimeOffset.UtcNow + _offset;
         static Activity Top => Stack.LastOrDefault();
 
-        // Starts the app's launcher activity; the device's output goes to screen (default: standard output, the app's console then goes to the log).
-        public static void Launch(Assembly app, TextWriter screen = null)
+        // Starts the app's launcher activity; the device's output goes to standard output, the app's console then goes to the log.
+        public static void Launch(Assembly app)
         {
-            if (screen == null)
-            {
-                screen = Console.Out;
-                Console.SetOut(Console.Error);
-            }
-            _out = screen;
-            Stack.Clear();
-            Toasts.Clear();
-            Notes.Clear();
-            Channels.Clear();
-            Works.Clear();
-            _chooser = null;
-            _offset = TimeSpan.Zero;
+            _out = Console.Out;
+            Console.SetOut(Console.Error);
             Folder = System.Environment.GetEnvironmentVariable("BRIBEVIA_DEVICE_DIR") is { Length: > 0 } dir
                 ? dir : Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "bribevia-device");
             Directory.CreateDirectory(Folder);
             AppRes.Load(app);
             Application.Context = new Application();
-            _watch ??= DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+            DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
             _queue = new BlockingCollection<Action>();
             _ui = new Thread(Loop) { IsBackground = true, Name = "main" };
             _ui.Start();
