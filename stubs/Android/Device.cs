@@ -53,8 +53,7 @@ namespace Android.StandIn
         {
             _out = Console.Out;
             Console.SetOut(Console.Error);
-            Folder = System.Environment.GetEnvironmentVariable("BRIBEVIA_DEVICE_DIR") is { Length: > 0 } dir
-                ? dir : Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "bribevia-device");
+            Folder = PCLStorage.FileSystem.DeviceDirectory;
             Directory.CreateDirectory(Folder);
             AppRes.Load(app);
             Application.Context = new Application();
