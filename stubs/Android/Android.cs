@@ -16,7 +16,7 @@ namespace Android
 {
     public static class Resource
     {
-        public static class Id { public const int Home = 16908332, Content = 16908290; }
+        public static class Id { public const int Home = 16908332; }
         public static class Layout { public const int SimpleSpinnerItem = 17367048, SimpleSpinnerDropDownItem = 17367049; }
     }
 }

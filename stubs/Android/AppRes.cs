@@ -82,25 +82,13 @@ namespace Android.StandIn
                 ?? throw NotFound(kind, id);
         }
 
-        static int Id(string reference)
-        {
-            if (reference.StartsWith("@android:id/"))
-                return (int)typeof(Android.Resource.Id).GetFields().First(f => f.Name.Equals(reference.Substring(12), StringComparison.OrdinalIgnoreCase)).GetRawConstantValue();
-            return Ids["id/" + reference.Substring(reference.IndexOf('/') + 1)];
-        }
+        static int Id(string reference) => Ids["id/" + reference.Substring(reference.IndexOf('/') + 1)];
 
         internal static View Inflate(Context context, int layout) => Build(XElement.Load(File("layout", layout)), context);
 
         // One layout element: its view type by name (a class of the app or of the stand-in) and its plain attributes.
         static View Build(XElement e, Context context)
         {
-            if (e.Name.LocalName == "include")
-            {
-                var included = Inflate(context, Ids["layout/" + ((string)e.Attribute("layout")).Split('/')[1]]);
-                if ((string)e.Attribute(A + "id") is string includeId)
-                    included.Id = Id(includeId);
-                return included;
-            }
             var type = ViewType(e.Name.LocalName);
             var view = (View)(type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) }) is ConstructorInfo c
                 ? c.Invoke(new object[] { context, null })
