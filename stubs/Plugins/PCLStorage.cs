@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace PCLStorage
 {
     public enum ExistenceCheckResult { NotFound, FileExists, FolderExists }
-    public enum CreationCollisionOption { GenerateUniqueName, ReplaceExisting, FailIfExists, OpenIfExists }
+    public enum CreationCollisionOption { ReplaceExisting }
 
     public interface IFile
     {
@@ -69,24 +69,11 @@ namespace PCLStorage
             return Task.FromResult<IFile>(new LocalFile(path));
         }
 
+        // ReplaceExisting, the only option the core passes: a new empty file in place of any old one.
         public Task<IFile> CreateFileAsync(string desiredName, CreationCollisionOption option)
         {
             var path = System.IO.Path.Combine(Path, desiredName);
-            if (File.Exists(path))
-            {
-                if (option == CreationCollisionOption.FailIfExists)
-                    throw new IOException("File already exists: " + path);
-                if (option == CreationCollisionOption.GenerateUniqueName)
-                {
-                    for (var i = 2; File.Exists(path); i++)
-                        path = System.IO.Path.Combine(Path, System.IO.Path.GetFileNameWithoutExtension(desiredName) + " (" + i + ")" + System.IO.Path.GetExtension(desiredName));
-                    File.WriteAllText(path, "");
-                }
-                else if (option == CreationCollisionOption.ReplaceExisting)
-                    File.WriteAllText(path, "");
-            }
-            else
-                File.WriteAllText(path, "");
+            File.WriteAllText(path, "");
             return Task.FromResult<IFile>(new LocalFile(path));
         }
     }
