@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -80,7 +79,7 @@ namespace BribeVia.Tests
             Assert.Contains("#productTitle \"Cable Knit Sweater\"", After(output, "screen", 6));
 
             var source = SKBitmap.Decode(await new HttpClient().GetByteArrayAsync(Regex.Match(outfits, "#outfitImage (\\S+)").Groups[1].Value));
-            var png = SKBitmap.Decode(Path.Combine(Environment.GetEnvironmentVariable("BRIBEVIA_DEVICE_DIR"), chooser.Groups[1].Value));
+            var png = SKBitmap.Decode(Local(chooser.Groups[1].Value));
             Assert.Equal((source.Height, source.Height), (png.Width, png.Height));
             Assert.Equal(SKColors.White, png.GetPixel(0, 0));
             Assert.Equal(SKColors.White, png.GetPixel(png.Width - 1, png.Height - 1));

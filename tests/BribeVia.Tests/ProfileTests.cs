@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Threading.Tasks;
 using Xunit;
@@ -7,8 +6,6 @@ namespace BribeVia.Tests
 {
     public class ProfileTests : DeviceTest
     {
-        static string Local(string path) => Path.Combine(Environment.GetEnvironmentVariable("BRIBEVIA_DEVICE_DIR"), path);
-
         [Fact]
         public async Task SignedOutProfileAsksToSignIn()
         {

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -24,8 +23,7 @@ namespace BribeVia.Tests
             Assert.DoesNotContain("notification:", After(output, "screen"));
             Assert.DoesNotContain("notification:", After(output, "screen", 2));
             Assert.Matches("notification: \"(New Outfits!|Can you improve this outfit\\?)\"", After(output, "screen", 3));
-            var prefs = Path.Combine(Environment.GetEnvironmentVariable("BRIBEVIA_DEVICE_DIR"), "prefs", "MyPrefsFile.xml");
-            var log = (long)XElement.Load(prefs).Elements("long").Single(e => (string)e.Attribute("name") == "notificationLog").Attribute("value");
+            var log = (long)XElement.Load(Local("prefs/MyPrefsFile.xml")).Elements("long").Single(e => (string)e.Attribute("name") == "notificationLog").Attribute("value");
             Assert.InRange(log, before, after);
         }
 

@@ -27,6 +27,9 @@ namespace BribeVia.Tests
             Constants.OsApi = new Api();
         }
 
+        // A path in this test's device folder.
+        protected string Local(string path) => Path.Combine(_dir, path);
+
         protected static async Task Until(Func<bool> done)
         {
             for (var i = 0; i < 200 && !done(); i++)
