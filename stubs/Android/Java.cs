@@ -14,7 +14,6 @@ namespace Java.Lang
         public override string ToString() => _value?.ToString() ?? base.ToString();
 
         public static implicit operator Object(int value) => new Object { _value = value };
-        public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static explicit operator int(Object value) => (int)value._value;
     }
 

@@ -283,8 +283,6 @@ namespace Android.Support.V4.View
             return true;
         }
 
-        public override bool OnInterceptTouchEvent(MotionEvent ev) => true;
-
         internal void DataSetChanged()
         {
             _changed = true;

@@ -113,7 +113,7 @@ namespace Android.Views
 
         public class LayoutParams : Java.Lang.Object
         {
-            public const int MatchParent = -1, WrapContent = -2;
+            public const int WrapContent = -2;
             public LayoutParams(int width, int height) { }
         }
     }
