@@ -7,10 +7,6 @@ namespace BribeVia.Droid
     // The main screen's pager, whose pages are the tabs.
     public class AppTabViewPager : ViewPager
     {
-        public AppTabViewPager(Context context) : base(context)
-        {
-        }
-
         public AppTabViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

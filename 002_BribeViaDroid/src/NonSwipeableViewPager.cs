@@ -8,10 +8,6 @@ namespace BribeVia.Droid
     // A pager that changes page only from code, never by a swipe.
     public class NonSwipeableViewPager : ViewPager
     {
-        public NonSwipeableViewPager(Context context) : base(context)
-        {
-        }
-
         public NonSwipeableViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

@@ -221,7 +221,6 @@ namespace Android.Support.V4.View
         int _current, _limit = 1;
         bool _laidOut, _changed;
 
-        public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context) { }
 
         public interface IOnPageChangeListener
