@@ -169,14 +169,14 @@ namespace Android.Content
     {
         static readonly Dictionary<string, Prefs> All = new Dictionary<string, Prefs>();
         readonly string _file;
-        readonly Dictionary<string, object> _map = new Dictionary<string, object>();
+        readonly Dictionary<string, long> _map = new Dictionary<string, long>();
 
         Prefs(string file)
         {
             _file = file;
             if (File.Exists(file))
                 foreach (var e in XElement.Load(file).Elements())
-                    _map[(string)e.Attribute("name")] = e.Name.LocalName == "long" ? long.Parse((string)e.Attribute("value")) : (object)e.Value;
+                    _map[(string)e.Attribute("name")] = (long)e.Attribute("value");
         }
 
         internal static Prefs Get(string name)
@@ -191,7 +191,7 @@ namespace Android.Content
         sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
         {
             readonly Prefs _p;
-            readonly Dictionary<string, object> _put = new Dictionary<string, object>();
+            readonly Dictionary<string, long> _put = new Dictionary<string, long>();
             public Editor(Prefs p) { _p = p; }
             public ISharedPreferencesEditor PutLong(string key, long value) { _put[key] = value; return this; }
 
@@ -202,9 +202,7 @@ namespace Android.Content
                     foreach (var kv in _put)
                         _p._map[kv.Key] = kv.Value;
                     Directory.CreateDirectory(Path.GetDirectoryName(_p._file));
-                    new XElement("map", _p._map.Select(kv => kv.Value is long l
-                        ? new XElement("long", new XAttribute("name", kv.Key), new XAttribute("value", l))
-                        : new XElement("string", new XAttribute("name", kv.Key), kv.Value))).Save(_p._file);
+                    new XElement("map", _p._map.Select(kv => new XElement("long", new XAttribute("name", kv.Key), new XAttribute("value", kv.Value)))).Save(_p._file);
                 }
                 return true;
             }
