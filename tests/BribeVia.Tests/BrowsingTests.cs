@@ -8,9 +8,6 @@ namespace BribeVia.Tests
         // The nth card of a grid on a screen.
         static string Card(string screen, int n) => screen.Split($"[{n}] ")[1].Split($"[{n + 1}] ")[0];
 
-        // A builder section's pager on a screen: its page and the item shown.
-        static string Section(string screen, string name) => screen.Split($"#{name}ViewPager ")[1].Split("ViewPager #")[0];
-
         [Fact]
         public async Task DiscoverAndOutfitsLoadPageTwoAndOpenAuthorAndOutfit()
         {
@@ -45,9 +42,9 @@ namespace BribeVia.Tests
             Assert.DoesNotContain("Blazer", skirts);
             Assert.Contains("Button #load \"Load (2)\"", skirts);
             var builder = After(output, "screen", 5);
-            Assert.Matches("(?s)^page 10/.*\"Wool Blazer\"", Section(builder, "top"));
-            Assert.Matches("(?s)^page 10/.*\"Mini Skirt\"", Section(builder, "bottom"));
-            Assert.Matches("(?s)^page 0/.*\"Mini Skirt\"", Section(After(output, "screen", 6), "bottom"));
+            Assert.Equal("10 Wool Blazer", Shows(builder, "top"));
+            Assert.Equal("10 Mini Skirt", Shows(builder, "bottom"));
+            Assert.Equal("0 Mini Skirt", Shows(After(output, "screen", 6), "bottom"));
         }
 
         [Fact]

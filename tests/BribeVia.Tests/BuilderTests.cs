@@ -10,13 +10,6 @@ namespace BribeVia.Tests
 {
     public class BuilderTests : DeviceTest
     {
-        // "page title" of a builder section on a screen.
-        static string Shows(string screen, string section)
-        {
-            var m = Regex.Match(screen, "#" + section + "ViewPager page (\\d+)/\\d+\n.*\n.*\"(.*)\"");
-            return m.Groups[1].Value + " " + m.Groups[2].Value;
-        }
-
         static string[] Builder(string screen) =>
             new[] { "headwear", "top", "bottom", "shoe", "accessory" }.Select(s => Shows(screen, s)).ToArray();
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -36,6 +37,13 @@ namespace BribeVia.Tests
             var parts = output.Split("> " + command + "\n");
             Assert.True(parts.Length > run, "no output of: " + command);
             return parts[run].Split("\n> ")[0];
+        }
+
+        // "page title" of a builder section on a screen.
+        protected static string Shows(string screen, string section)
+        {
+            var m = Regex.Match(screen, "#" + section + "ViewPager page (\\d+)/\\d+\n.*\n.*\"(.*)\"");
+            return m.Groups[1].Value + " " + m.Groups[2].Value;
         }
     }
 }
