@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Android.Support.V4.App;
-using Java.Lang;
 
 namespace BribeVia.Droid.Adapters
 {
@@ -8,16 +7,15 @@ namespace BribeVia.Droid.Adapters
     public class MainTabAdapter : FragmentPagerAdapter
     {
         readonly List<Fragment> _fragments = new List<Fragment>();
-        readonly List<string> _titles = new List<string>();
 
         public MainTabAdapter(FragmentManager fm) : base(fm)
         {
         }
 
+        // No tab strip shows these pagers, so the titles are not kept.
         public void AddFragment(Fragment fragment, string title)
         {
             _fragments.Add(fragment);
-            _titles.Add(title);
         }
 
         public override int Count => _fragments.Count;
@@ -25,11 +23,6 @@ namespace BribeVia.Droid.Adapters
         public override Fragment GetItem(int position)
         {
             return _fragments[position];
-        }
-
-        public override ICharSequence GetPageTitleFormatted(int position)
-        {
-            return new String(_titles[position]);
         }
     }
 }
