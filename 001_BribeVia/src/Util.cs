@@ -30,22 +30,22 @@ namespace BribeVia
 
 		/// <summary>
 		/// Returns the response body, or null when the status is not a success, when all attempts
-		/// fail or when anything throws.
+		/// fail or when anything throws. With content, the request is a POST of that body.
 		/// </summary>
-		public static async Task<string> DownloadItems(string uri) 
+		public static async Task<string> DownloadItems(string uri, HttpContent content = null) 
 		{
-			HttpClient httpClient = GetHttpClient ();
+			using HttpClient httpClient = GetHttpClient ();
 			string jsonString = null;
 			try
 			{
 				int RetryCount = 5;
-				TimeSpan pauseBetweenFailures = TimeSpan.FromSeconds(200);
+				TimeSpan pauseBetweenFailures = TimeSpan.FromSeconds(2);
 				// Only HttpRequestException triggers a retry: up to 5 more attempts, each after a
-				// 200 second pause, so a dead network can hold this call for over 16 minutes.
+				// 2 second pause, so a dead network holds this call for about 10 seconds.
 				await Policy.Handle<HttpRequestException> ()
 					.WaitAndRetryAsync (RetryCount, i => pauseBetweenFailures)
 					.ExecuteAsync (async () => {
-						var response = await httpClient.GetAsync (uri);
+						var response = await (content == null ? httpClient.GetAsync (uri) : httpClient.PostAsync (uri, content));
 						// A non-success status does not throw, so it ends the retry loop and
 						// leaves jsonString null.
 						if (response.IsSuccessStatusCode) {
@@ -61,7 +61,7 @@ namespace BribeVia
 
 		public static async Task<string> SendAuthenticatedRequest(string uri, IDictionary<string, string> dict)
 		{
-			HttpClient httpClient = GetHttpClient ();
+			using HttpClient httpClient = GetHttpClient ();
 			string jsonString = null;
 			// The dictionary passed in is changed in place: its access_token entry is set or
 			// overwritten.

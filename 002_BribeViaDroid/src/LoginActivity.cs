@@ -48,7 +48,7 @@ namespace BribeVia.Droid
             var profileLoaded = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             PropertyChangedEventHandler onProfileChanged = (sender, e) => profileLoaded.TrySetResult(true);
             Constants.OsApi.UserProfileChanged += onProfileChanged;
-            var token = await Constants.OsApi.GetAuthToken(Util.EncodeUrl(_username.Text), Util.EncodeUrl(_password.Text));
+            var token = await Constants.OsApi.GetAuthToken(_username.Text, _password.Text);
             if (token != null)
                 await Task.WhenAny(profileLoaded.Task, Task.Delay(15000));
             Constants.OsApi.UserProfileChanged -= onProfileChanged;

@@ -40,7 +40,7 @@ namespace BribeVia.Server
             var access = new Dictionary<string, (int User, DateTime Expires)>();
             var refresh = new Dictionary<string, int>();
 
-            string Q(HttpContext c, string k) => c.Request.Query[k].ToString();
+            string Q(HttpContext c, string k) => (c.Request.HasFormContentType ? c.Request.Form[k] : c.Request.Query[k]).ToString();
             int N(HttpContext c, string k, int none) => int.TryParse(Q(c, k), out var v) ? v : none;
             string R(HttpContext c, string k) => (string)c.Request.RouteValues[k];
             string B(HttpContext c) => c.Request.Scheme + "://" + c.Request.Host + "/";
@@ -76,7 +76,7 @@ namespace BribeVia.Server
                 return list.Skip(page * limit).Take(limit).ToList();
             }
             // Answers are built and serialized under one lock, as requests run concurrently.
-            void Get(string path, Func<HttpContext, object> f) => app.MapGet(path, (HttpContext c) =>
+            void Get(string path, Func<HttpContext, object> f, string method = "GET") => app.MapMethods(path, new[] { method }, (HttpContext c) =>
             {
                 lock (d)
                 {
@@ -94,10 +94,11 @@ namespace BribeVia.Server
                 return t;
             }
 
+            // Token requests are POSTs whose fields come in a form body, as OAuth 2 asks.
             Get("/oauth/v2/token/facebook", c => Q(c, "grant_type") == "password" && d.Users.Find(u => u.Username == Q(c, "username") && u.Password == Q(c, "password")) is UserRow u
-                ? Issue(u.Id) : Results.BadRequest(new { error = "invalid_grant" }));
+                ? Issue(u.Id) : Results.BadRequest(new { error = "invalid_grant" }), "POST");
             Get("/oauth/v2/token", c => Q(c, "grant_type") == "refresh_token" && refresh.Remove(Q(c, "refresh_token"), out var u)
-                ? Issue(u) : Results.BadRequest(new { error = "invalid_grant" }));
+                ? Issue(u) : Results.BadRequest(new { error = "invalid_grant" }), "POST");
             Auth("/api/user", (c, u) => new { id = u.Id });
             Get("/user/{id:int}", c => U(int.Parse(R(c, "id"))) is UserRow u ? new
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -19,7 +20,8 @@ namespace BribeVia.Tests
             Assert.Equal("alice", p.Username);
             Assert.Equal(new[] { 2, 3 }, p.Following.Select(u => u.Id));
             var favorites = new FavoriteLoader(p);
-            await favorites.LoadMoreItems(12);
+            for (var pages = 0; favorites.CanLoadMoreItems && pages < 5; pages++)
+                await favorites.LoadMoreItems(2);
             Assert.Equal(p.Favorites.Count, favorites.ItemCards.Count);
             Assert.Contains(favorites.ItemCards, x => x is Outfit o && p.Favorited(o));
             Assert.Contains(favorites.ItemCards, x => x is ProductItem i && p.Favorited(i));
@@ -50,6 +52,29 @@ namespace BribeVia.Tests
             var carols = new OutfitLoader(new User { Id = 3 });
             await carols.LoadMoreItems(36);
             Assert.All(carols.Outfits, o => Assert.Equal("carol", o.User.Username));
+        }
+
+        [Fact]
+        public async Task AFailedPageIsAskedForAgainWithinSeconds()
+        {
+            await Start();
+            var server = Environment.GetEnvironmentVariable("BRIBEVIA_BASE_URL");
+            var p = await SignIn("alice", "alice123");
+            var outfits = new OutfitLoader();
+            var discover = new DiscoverLoader();
+            var items = new ProductItemLoader();
+            var favorites = new FavoriteLoader(p);
+            Task LoadAll() => Task.WhenAll(outfits.LoadMoreItems(2), discover.LoadMoreItems(2), items.LoadMoreItems(2), favorites.LoadMoreItems(2));
+            Environment.SetEnvironmentVariable("BRIBEVIA_BASE_URL", server + "missing/");
+            await LoadAll();
+            Assert.False(outfits.IsBusy || discover.IsBusy || items.IsBusy || favorites.IsBusy);
+            Environment.SetEnvironmentVariable("BRIBEVIA_BASE_URL", "http://127.0.0.1:1/");
+            var refused = outfits.LoadMoreItems(2);
+            Assert.Same(refused, await Task.WhenAny(refused, Task.Delay(30000)));
+            Environment.SetEnvironmentVariable("BRIBEVIA_BASE_URL", server);
+            await LoadAll();
+            Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { outfits.CurrentPageValue, discover.CurrentPageValue, items.CurrentPageValue, favorites.CurrentPageValue });
+            Assert.Equal(new[] { 2, 2, 2, 2 }, new[] { outfits.Outfits.Count, discover.ItemCards.Count, items.ProductItems.Count, favorites.ItemCards.Count });
         }
 
         [Fact]

@@ -100,10 +100,10 @@ namespace BribeVia.Service
             settings["client_id"] = Constants.ClientId;
             settings["client_secret"] = Constants.ClientSecret;
             settings["grant_type"] = "password";
-            url = url + "?" + Util.QueryString(settings);
             try
             {
-                var result = await Util.DownloadItems(url);
+                // The credentials travel in the POST body, never in the URL.
+                var result = await Util.DownloadItems(url, new FormUrlEncodedContent(settings));
 
                 // Assigning through the setter saves the token and starts loading the profile.
                 UserToken = JsonConvert.DeserializeObject<Token>(result);
@@ -129,10 +129,9 @@ namespace BribeVia.Service
             settings["client_secret"] = Constants.ClientSecret;
             settings["refresh_token"] = UserToken.refresh_token;
             settings["grant_type"] = "refresh_token";
-            url = url + "?" + Util.QueryString(settings);
             try
             {
-                var result = await Util.DownloadItems(url);
+                var result = await Util.DownloadItems(url, new FormUrlEncodedContent(settings));
 
                 // A null refresh response clears the token, which also persists the cleared state
                 // and signals logout. An exception leaves the current token in place and returns
@@ -217,11 +216,11 @@ namespace BribeVia.Service
 
                     if (profile != null)
                     {
-                        Profile = JsonConvert.DeserializeObject<UserProfile>(JObject.Parse(profile)["user"].ToString());
-                        // Favorites are set after the Profile setter has already raised
-                        // UserProfileChanged, so listeners are notified before favourites are
-                        // attached.
-                        Profile.Favorites = JsonConvert.DeserializeObject<List<Favorite>>(JObject.Parse(profile)["favorites"].ToString());
+                        var userProfile = JsonConvert.DeserializeObject<UserProfile>(JObject.Parse(profile)["user"].ToString());
+                        // Favorites are attached before the Profile setter raises
+                        // UserProfileChanged, so listeners see them.
+                        userProfile.Favorites = JsonConvert.DeserializeObject<List<Favorite>>(JObject.Parse(profile)["favorites"].ToString());
+                        Profile = userProfile;
                     }
                 }
             }

@@ -50,8 +50,8 @@ namespace BribeVia.Service
 		{
 			try
 			{
-				// The page number increments before the request, so a failed load still skips that
-				// page on the next call.
+				// The page number increments before the request; a failed load steps it back, so
+				// the next call asks for that page again.
 				_url = "json/discover?limit=" + itemsPerPage.ToString() +
 				"&page=" + ++CurrentPageValue;
 				IsBusy = true;
@@ -66,7 +66,10 @@ namespace BribeVia.Service
 				CanLoadMoreItems = true;
 				IsBusy = false;
 			}catch(Exception ex)
-			{}
+			{
+				CurrentPageValue--;
+				IsBusy = false;
+			}
 		}
 
 		/// <summary>

@@ -58,8 +58,8 @@ namespace BribeVia.Service
 				_url = "user/" + _user.Id.ToString() + "/favorites" + "?limit=" + itemsPerPage.ToString() +
 			"&page=" + ++CurrentPageValue;
 				IsBusy = true;
-				// A null download makes Parse throw, so the catch is reached while IsBusy is still
-				// true.
+				// A null download makes Parse throw; the catch then frees the loader and steps back
+				// to the failed page, so the next load asks for it again.
 				JObject holder = JObject.Parse(await Util.DownloadItems(_url));
 				IList<JToken> results = holder["favorites_objects"].Children().ToList();
 				foreach (JToken item in results)
@@ -75,11 +75,13 @@ namespace BribeVia.Service
 						ItemCards.Add(JsonConvert.DeserializeObject<ProductItem>(item.ToString()));
 					}
 				}
-				// Set to false after any successful load, so only one page is ever fetched.
-				CanLoadMoreItems = false;
+				// A short page is the last one.
+				CanLoadMoreItems = results.Count == itemsPerPage;
 				IsBusy = false;
 			}catch(Exception ex)
 			{
+				CurrentPageValue--;
+				IsBusy = false;
 			}
         }
     }

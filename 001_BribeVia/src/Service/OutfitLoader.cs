@@ -44,8 +44,8 @@ namespace BribeVia.Service
         {
             try
             {
-                // The page is advanced before the download, so a failed request still moves
-                // CurrentPageValue on and that page is skipped next time.
+                // The page is advanced before the download; a failed request steps it back, so
+                // that page is asked for again next time.
                 _url = UrlBase + "?limit="+itemsPerPage.ToString()+"&page=" + (++CurrentPageValue) + _urlExtra;
                 
                 IsBusy = true;
@@ -71,7 +71,8 @@ namespace BribeVia.Service
             }
             catch (Exception)
             {
-                // ignored
+                CurrentPageValue--;
+                IsBusy = false;
             }
 		}
 

@@ -57,8 +57,9 @@ namespace BribeVia.Service
 			    {
 				    ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(item.ToString());
 				    // Sections are deserialized again from the raw "sections" token, so this value
-				    // replaces whatever the first deserialization put there.
-				    newProductItem.Sections = JsonConvert.DeserializeObject<List<Section>>(item["sections"].ToString());
+				    // replaces whatever the first deserialization put there; an item without them
+				    // gets an empty list.
+				    newProductItem.Sections = JsonConvert.DeserializeObject<List<Section>>(item["sections"]?.ToString() ?? "[]");
 				    ProductItems.Add(newProductItem);
 			    }
 			    // Stays true after every page, so paging here only ends when the caller stops
@@ -69,7 +70,8 @@ namespace BribeVia.Service
 		    }
 		    catch (Exception)
 		    {
-			    // ignored
+			    CurrentPageValue--;
+			    IsBusy = false;
 		    }
 		}
 		
