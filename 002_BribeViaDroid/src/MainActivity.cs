@@ -79,6 +79,7 @@ namespace BribeVia.Droid
         private IMenuItem _sortMenuItem;
         private IMenuItem _saveMenuItem;
         private MainTabAdapter _mainTabsAdapter;
+        private ConnectivityChangedEventHandler _connectivityChanged;
 
         private int TotalTabs => _bottomMainTabAdapter.Count;
 
@@ -210,10 +211,10 @@ namespace BribeVia.Droid
             _drawerToggle.SyncState();
 
             // A periodic job repeating every NotificationsWorker.ReminderInterval minutes. It is
-            // enqueued on every OnCreate without a unique name.
+            // enqueued under a unique name, so a later OnCreate keeps the one already queued.
             var notificationsRequest = PeriodicWorkRequest.Builder.From<NotificationsWorker>(TimeSpan.FromMinutes(NotificationsWorker.ReminderInterval)).Build();
 
-            WorkManager.Instance.Enqueue(notificationsRequest);
+            WorkManager.Instance.EnqueueUniquePeriodicWork("notifications", ExistingPeriodicWorkPolicy.Keep, notificationsRequest);
 
             SetupCheckInternet();
 
@@ -225,11 +226,14 @@ namespace BribeVia.Droid
             Log.Info("SetupCheckInternet");
             Toast toast = null;
             Timer checkForInternetTimer = new Timer();
+            checkForInternetTimer.Elapsed += delegate
+            {
+                toast?.Show();
+            };
 
-            // Each weak-connection call creates a new toast and adds another Elapsed handler to
-            // the same timer. The timer stays running until a later call finds the internet back
-            // and a toast exists. Then it stops, and the activity restarts if no products were
-            // loaded.
+            // Each weak-connection call creates a new toast for the timer to show. The timer stays
+            // running until a later call finds the internet back and a toast exists. Then it
+            // stops, the toast is dropped, and the activity restarts if no products were loaded.
             void SetupToast()
             {
                 if (Util.DoIHaveInternet())
@@ -237,6 +241,7 @@ namespace BribeVia.Droid
                     if (toast != null)
                     {
                         toast.Dispose();
+                        toast = null;
                         checkForInternetTimer.Stop();
 
                         if (ProductsFragment.ProductItemLoader.ProductItems.Count == 0)
@@ -244,16 +249,13 @@ namespace BribeVia.Droid
                             // Restarting MainActivity reloads everything once the connection
                             // returns. It only happens when the first load produced no products.
                             StartActivity(new Intent(Android.App.Application.Context, typeof(MainActivity)));
+                            Finish();
                         }
                     }
                 }
                 else
                 {
                     toast = Toast.MakeText(this, "Your internet connection seems weak. The app might not function properly.", ToastLength.Long);
-                    checkForInternetTimer.Elapsed += delegate
-                    {
-                        toast.Show();
-                    };
                     // A one-second interval, so the long toast is re-shown every second while the
                     // connection stays weak.
                     checkForInternetTimer.Interval = 1 * 1000;
@@ -267,11 +269,18 @@ namespace BribeVia.Droid
             }
 
             // Connectivity changes re-run the check in both directions. On loss it starts warning,
-            // and on recovery it stops the timer.
-            CrossConnectivity.Current.ConnectivityChanged += delegate (object sender, ConnectivityChangedEventArgs args)
+            // and on recovery it stops the timer. OnDestroy takes the handler off again.
+            _connectivityChanged = delegate (object sender, ConnectivityChangedEventArgs args)
             {
                 SetupToast();
             };
+            CrossConnectivity.Current.ConnectivityChanged += _connectivityChanged;
+        }
+
+        protected override void OnDestroy()
+        {
+            CrossConnectivity.Current.ConnectivityChanged -= _connectivityChanged;
+            base.OnDestroy();
         }
 
         private void SetOpenTime()

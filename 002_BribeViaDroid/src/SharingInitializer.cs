@@ -103,13 +103,14 @@ namespace BribeVia.Droid
 
         /// <summary>
         /// async void, so exceptions are not observable by the caller. A failed download gives a
-        /// null bitmap, which the overload dereferences.
+        /// null bitmap, and then nothing is shared.
         /// </summary>
         public async void ShareOutfit(Context context, Repository.Outfit o)
         {
             var b = await GetImageBitmapFromUrl(o.ImageUrl());
 
-            ShareOutfit(context, o, b);
+            if (b != null)
+                ShareOutfit(context, o, b);
         }
 
         public void ShareItem(Context context, ProductItem p, Bitmap bitmap)
@@ -144,12 +145,12 @@ namespace BribeVia.Droid
 
             var b = await GetImageBitmapFromUrl(p.Large_image);
 
-            ShareItem(context, p, b);
+            if (b != null)
+                ShareItem(context, p, b);
         }
 
         /// <summary>
-        /// Returns null when the body is empty or decoding fails. Only Java exceptions are caught,
-        /// so HttpClient failures still propagate.
+        /// Returns null when the download fails, the body is empty or decoding fails.
         /// </summary>
         public async Task<Bitmap> GetImageBitmapFromUrl(string url)
         {
@@ -167,7 +168,7 @@ namespace BribeVia.Droid
                     }
                 }
             }
-            catch (Java.Lang.Exception e)
+            catch (System.Exception e)
             {
                 _logger.Error(e, "Get image bitmap from url failed: " + e.Message);
             }

@@ -97,7 +97,7 @@ namespace BribeVia.Droid
                 lp.AddRule(LayoutRules.CenterInParent);
                 messageContainer.LayoutParameters = lp;
                     
-                uxContainer.AddView(messageContainer, 1, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent,ViewGroup.LayoutParams.WrapContent));
+                uxContainer.AddView(messageContainer, 1, lp);
 
                 var text = FindViewById<TextView>(Resource.Id.CenteredMessageText);
                 var followBtn = FindViewById<Button>(Resource.Id.FollowButton);
@@ -134,7 +134,7 @@ namespace BribeVia.Droid
                 lp.AddRule(LayoutRules.CenterInParent);
                 messageContainer.LayoutParameters = lp;
                     
-                uxContainer.AddView(messageContainer, 1, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent,ViewGroup.LayoutParams.WrapContent));
+                uxContainer.AddView(messageContainer, 1, lp);
 
                 var text = FindViewById<TextView>(Resource.Id.CenteredMessageText);
                 var followBtn = FindViewById<Button>(Resource.Id.FollowButton);

@@ -247,6 +247,7 @@ namespace Android.App
         protected internal virtual void OnResume() { }
         protected internal virtual void OnNewIntent(Intent intent) { }
         protected internal virtual void OnSaveInstanceState(Bundle outState) { }
+        protected internal virtual void OnDestroy() { }
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnBackPressed() => Finish();

@@ -27,7 +27,7 @@ namespace Android.StandIn
 {
     public static class Device
     {
-        sealed class Work { public Type Worker; public TimeSpan Every; public DateTimeOffset Due; }
+        sealed class Work { public string Name; public Type Worker; public TimeSpan Every; public DateTimeOffset Due; }
 
         static readonly object Lock = new object();
         static readonly List<string> Toasts = new List<string>();
@@ -325,6 +325,7 @@ namespace Android.StandIn
             if (wasTop && Top != null)
                 Resume(Top);
             Stop(a);
+            a.OnDestroy();
         }
 
         static void Back()
@@ -536,10 +537,11 @@ namespace Android.StandIn
                 Post(() => Start(intent));
         }
 
-        internal static void Enqueue(Type worker, TimeSpan every)
+        internal static void Enqueue(string name, Type worker, TimeSpan every)
         {
             lock (Lock)
-                Works.Add(new Work { Worker = worker, Every = every, Due = Now });
+                if (!Works.Exists(w => w.Name == name))
+                    Works.Add(new Work { Name = name, Worker = worker, Every = every, Due = Now });
             RunDue();
         }
 

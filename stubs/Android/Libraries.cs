@@ -218,9 +218,14 @@ namespace AndroidX.Work
         }
     }
 
+    public enum ExistingPeriodicWorkPolicy { Keep }
+
     public class WorkManager : Java.Lang.Object
     {
         public static WorkManager Instance { get; } = new WorkManager();
-        public void Enqueue(WorkRequest workRequest) => Device.Enqueue(workRequest.WorkerType, workRequest.Interval);
+
+        // Keep: while work of that name is queued, the new request is dropped.
+        public void EnqueueUniquePeriodicWork(string uniqueWorkName, ExistingPeriodicWorkPolicy existingPeriodicWorkPolicy, PeriodicWorkRequest periodicWork) =>
+            Device.Enqueue(uniqueWorkName, periodicWork.WorkerType, periodicWork.Interval);
     }
 }

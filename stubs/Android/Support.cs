@@ -32,6 +32,7 @@ namespace Android.Support.V4.App
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
+        public virtual void OnDestroyView() { }
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
     }
 
@@ -44,6 +45,12 @@ namespace Android.Support.V4.App
         {
             foreach (var f in SupportFragmentManager.Active.ToList())
                 f.OnSaveInstanceState(new Bundle());
+        }
+
+        protected internal override void OnDestroy()
+        {
+            foreach (var f in SupportFragmentManager.Active.ToList())
+                SupportFragmentManager.Detach(f);
         }
     }
 
@@ -78,6 +85,8 @@ namespace Android.Support.V4.App
 
         internal void Detach(Fragment f)
         {
+            if (f.View != null)
+                f.OnDestroyView();
             f.View?.Host?.RemoveView(f.View);
             f.View = null;
             Active.Remove(f);

@@ -11,6 +11,7 @@ namespace BribeVia.Tests
             await Start();
             var output = await Run("screen", "tap Products", "screen", "menu home", "screen", "back", "screen");
             Assert.StartsWith("start: SplashActivity\nstart: MainActivity\n", output);
+            Assert.Contains("Page view: splashscreen", System.IO.File.ReadAllText(Local("files/logs/bribevia.log")));
             var main = After(output, "screen");
             Assert.Contains("Toolbar #toolbar \"Create\" home menu: miOutfitsSave", main);
             Assert.Contains("BottomBar Profile | Discover | [Create] | Products | Outfits", main);

@@ -52,7 +52,7 @@ namespace BribeVia.Tests
         {
             await Start();
             var output = await Run("tap Outfits", "tap favoriteButton", "type loginUsername carol", "type loginPassword carol123", "tap loginSubmit",
-                "tap Outfits", "tap favoriteButton", "screen", "tap Profile", "tap FAVORITES", "screen");
+                "tap Outfits", "tap bob", "back", "tap favoriteButton", "screen", "tap Profile", "tap FAVORITES", "screen");
             Assert.Contains("start: LoginActivity", output);
             var card = Card(After(output, "screen"), 0);
             Assert.Contains("favoriteButton selected", card);
@@ -65,6 +65,21 @@ namespace BribeVia.Tests
             Assert.Contains("favoriteButton selected", Card(After(output, "screen"), 0));
             Assert.DoesNotContain("selected", Card(After(output, "screen", 2), 0));
             Assert.Contains("favoritesProfileGrid items 0", After(output, "screen", 3));
+        }
+
+        [Fact]
+        public async Task AnotherUsersFavouritesPageOnWhileSignedOut()
+        {
+            await Start();
+            var p = await SignIn("carol", "carol123");
+            var outfits = new BribeVia.Service.OutfitLoader();
+            await outfits.LoadMoreItems(14);
+            foreach (var o in outfits.Outfits)
+                await p.AddFavorite(o, true);
+            System.IO.File.Delete(Local("local/token.json"));
+            var output = await Run("tap Outfits", "tap carol", "tap FAVORITES", "scroll favoritesProfileGrid", "screen");
+            Assert.DoesNotContain("crash", output);
+            Assert.Contains("#favoritesProfileGrid items 14", After(output, "screen"));
         }
     }
 }

@@ -27,8 +27,8 @@ namespace BribeVia.Tests
             Assert.InRange(log, before, after);
         }
 
-        // 72 h is the work's interval and a whole number of the 8.64 s cycle of the two kinds; the 1.08 s more and the
-        // time the commands take turn the cycle on, so eight such steps see both kinds.
+        // 72 h is the work's interval and the length of each kind's turn, so each step (1.08 s more, to be past due) brings
+        // the work once more and eight such steps see both kinds.
         static string[] Steps(params string[] step) => Enumerable.Repeat(step.Prepend("time +72.0003h"), 8).SelectMany(s => s).ToArray();
 
         static string[] Titles(string screen, string before) => Regex.Matches(screen, before + " \"(.+)\"").Select(m => m.Groups[1].Value).ToArray();
@@ -60,6 +60,8 @@ namespace BribeVia.Tests
                 Assert.StartsWith("MainActivity\n", After(output, "screen", 3 * i + 3));
             }
             Assert.Equal(2, kinds.Count);
+            // Each reminder opens a MainActivity, which must not queue the work a second time.
+            Assert.Equal(8, Regex.Matches(System.IO.File.ReadAllText(Local("files/logs/bribevia.log")), "App wasnt opened recently").Count);
         }
 
         [Fact]

@@ -52,7 +52,8 @@ namespace BribeVia.Droid.Fragments
                 // list them in the same order.
                 CreateFragment.ProductItemLoader.Categories = new string[] { Constants.WomenSections[e.GroupPosition].Categories[e.ChildPosition].Id };
                 CreateFragment.RefreshData();
-                _drawerLayout.CloseDrawers();
+                // A fragment that Android made again has no drawer of its own: use the activity's.
+                (_drawerLayout ?? MainActivity.DrawerLayout).CloseDrawers();
             };
             // ListView Group expanded listener
 

@@ -16,12 +16,12 @@ namespace BribeVia.Droid.Fragments
     public class DiscoverFragment : Android.Support.V4.App.Fragment
     {
         /// <summary>
-        /// The loader is static so RefreshData, which is static, can reach it; each new instance
-        /// replaces it in OnCreate.
+        /// The loader and the adapter are static so RefreshData, which is static, can reach them;
+        /// each new instance replaces them in OnCreate.
         /// </summary>
         static DiscoverLoader _discoverLoader;
         RecyclerView _mRecyclerView;
-        DiscoverRecycleAdapter _mAdapter;
+        static DiscoverRecycleAdapter _mAdapter;
         View _view;
         DiscoverInfiniteScrollListener _infiniteScrollListener;
         const int ItemsPerPage = 36;
@@ -62,13 +62,13 @@ namespace BribeVia.Droid.Fragments
         }
 
         /// <summary>
-        /// Clears and reloads the first page but does not notify the adapter; the grid shows the
-        /// new items on the next notify.
+        /// Clears and reloads the first page, then tells the grid.
         /// </summary>
         public static async void RefreshData()
         {
             _discoverLoader.ClearAllItems();
             await _discoverLoader.LoadMoreItems(ItemsPerPage);
+            _mAdapter.NotifyDataSetChanged();
         }
 
         private void UpdateDataAdapter()

@@ -22,17 +22,16 @@ namespace BribeVia.Droid.Fragments
     {
         private FavoriteLoader _loader;
         private RecyclerView _mRecyclerView;
-        /// <summary>
-        /// Static, so the adapter and the message view belong to the most recently created
-        /// instance.
-        /// </summary>
-        static FavoriteRecycleAdapter _adapter;
+        FavoriteRecycleAdapter _adapter;
         private View _view;
         private FavoriteInfiniteScrollListener _infiniteScrollListener;
         private const int ItemsPerPage = 12;
         BribeVia.Repository.User _user;
-        readonly bool _personalProfile;
-        static View _messageContainer;
+        bool _personalProfile;
+        /// <summary>
+        /// The empty-favourites message; only a personal profile has one.
+        /// </summary>
+        View _messageContainer;
 
         /// <summary>
         /// Android uses this constructor when it recreates the fragment. The user is then restored
@@ -45,8 +44,8 @@ namespace BribeVia.Droid.Fragments
 
         public FavoritesFragment(User u)
         {
-            // Personal only when someone is signed in and owns this profile. The flag is set here
-            // alone, so a recreated fragment has it false.
+            // Personal only when someone is signed in and owns this profile. A recreated fragment
+            // works it out again once its user is restored.
             if (Constants.OsApi.Profile != null && u.Id == Constants.OsApi.Profile.Id)
             {
                 this._personalProfile = true;
@@ -74,6 +73,7 @@ namespace BribeVia.Droid.Fragments
             if (savedInstanceState != null)
             {
                 this._user = Newtonsoft.Json.JsonConvert.DeserializeObject<BribeVia.Repository.User>(savedInstanceState.GetString("User"));
+                this._personalProfile = Constants.OsApi.Profile != null && this._user.Id == Constants.OsApi.Profile.Id;
             }
 
             if(_view == null)
@@ -113,7 +113,7 @@ namespace BribeVia.Droid.Fragments
                 lp.AddRule(LayoutRules.CenterInParent);
                 _messageContainer.LayoutParameters = lp;
 
-                profileLayout.AddView(_messageContainer, 1, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent));
+                profileLayout.AddView(_messageContainer, 1, lp);
                 
                 TextView info = _view.FindViewById<TextView>(Resource.Id.infoMessage);
                 Button btn = _view.FindViewById<Button>(Resource.Id.buttonRetry);
@@ -178,15 +178,16 @@ namespace BribeVia.Droid.Fragments
         }
 
         /// <summary>
-        /// Called after each page loads. It refreshes and hides the message only when at least one
-        /// card exists.
+        /// Called after each page loads. It refreshes and hides the message, if there is one, only
+        /// when at least one card exists.
         /// </summary>
         void UpdateDataAdapter()
         {
             if(_loader.ItemCards.Count > 0)
             {
                 _adapter.NotifyDataSetChanged();
-                _messageContainer.Visibility = ViewStates.Gone;
+                if (_messageContainer != null)
+                    _messageContainer.Visibility = ViewStates.Gone;
             }
         }
 

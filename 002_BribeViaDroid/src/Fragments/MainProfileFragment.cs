@@ -46,7 +46,8 @@ namespace BribeVia.Droid.Fragments
             _btnGroup = _view.FindViewById<LinearLayout>(Resource.Id.buttonGroup);
             _followBtn = _view.FindViewById<Button>(Resource.Id.addFriendButton);
 
-            // Any sign-in or profile change rebuilds the tabs for the new profile.
+            // Any sign-in or profile change rebuilds the tabs for the new profile, until
+            // OnDestroyView takes the handler off.
             Constants.OsApi.UserProfileChanged += OSApi_UserProfileChanged;
 
             // Follower lists need a signed-in profile. Otherwise the login screen opens.
@@ -176,6 +177,12 @@ namespace BribeVia.Droid.Fragments
         void OSApi_UserProfileChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             this.SetupViewPager(true);
+        }
+
+        public override void OnDestroyView()
+        {
+            Constants.OsApi.UserProfileChanged -= OSApi_UserProfileChanged;
+            base.OnDestroyView();
         }
 
         

@@ -70,11 +70,13 @@ namespace BribeVia.Droid.Fragments
         public async override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            // Restores the user after recreation; the loader built by the parameterless
-            // constructor is not rebuilt with it.
+            // Restores the user after recreation, and with it the personal flag and the loader of
+            // that user's outfits, which the parameterless constructor could not know.
             if (savedInstanceState != null)
             {
                 _user = JsonConvert.DeserializeObject<User>(savedInstanceState.GetString("User"));
+                _personalProfile = _user != null && Constants.OsApi.Profile != null && _user.Id == Constants.OsApi.Profile.Id;
+                OufitsLoader = _user == null ? new OutfitLoader() : new OutfitLoader(_user);
             }
 
             await OufitsLoader.LoadMoreItems(ItemsPerPage);
@@ -102,7 +104,7 @@ namespace BribeVia.Droid.Fragments
                 layoutParams.AddRule(LayoutRules.CenterInParent);
                 messageContainer.LayoutParameters = layoutParams;
                 // Inserted at index 1 so it sits above the grid inside the relative layout.
-                outfitListLayout.AddView(messageContainer, 1, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent));
+                outfitListLayout.AddView(messageContainer, 1, layoutParams);
 
                 var textViewMessage = _view.FindViewById<TextView>(Resource.Id.loaded_list_message_text);
                 var loaded_list_button = _view.FindViewById<Button>(Resource.Id.loaded_list_button);

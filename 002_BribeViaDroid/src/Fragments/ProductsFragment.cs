@@ -81,8 +81,7 @@ namespace BribeVia.Droid.Fragments
                 CreateFragment.ProductItemLoader.Categories = ProductItemLoader.Categories;
                 Console.WriteLine("_mySimpleItemLoader.categories: " + ProductItemLoader.Categories?.ToString());
                 CreateFragment.RefreshData();
-                // Categories is an array, so ToString gives the type name rather than an id.
-                Console.WriteLine("section updated: " + Constants.GetCategorySection(Constants.GetCategoryId(ProductItemLoader.Categories.ToString())));
+                Console.WriteLine("section updated: " + Constants.GetCategorySection(int.Parse(ProductItemLoader.Categories[0])));
             };
 
             _loadBtn.Click += delegate

@@ -37,7 +37,7 @@ namespace BribeVia.Droid.Fragments
             {
                 ProductsFragment.ProductItemLoader.Categories = new string[] { Constants.WomenSections[e.GroupPosition].Categories[e.ChildPosition].Id };
                 ProductsFragment.RefreshData();
-                _drawerLayout.CloseDrawers();
+                (_drawerLayout ?? MainActivity.DrawerLayout).CloseDrawers();
             };
             navigationMenu.GroupExpand += (sender, e) =>
             {

@@ -13,10 +13,18 @@ namespace BribeVia.Droid.Fragments
         {
             var view = inflater.Inflate(Resource.Layout.left_drawer_profile, container, false);
             _userName = view.FindViewById<TextView>(Resource.Id.drawerUserName);
-            Constants.OsApi.UserProfileChanged += (sender, e) => ShowUser();
+            Constants.OsApi.UserProfileChanged += ProfileChanged;
             ShowUser();
             return view;
         }
+
+        public override void OnDestroyView()
+        {
+            Constants.OsApi.UserProfileChanged -= ProfileChanged;
+            base.OnDestroyView();
+        }
+
+        void ProfileChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) => ShowUser();
 
         void ShowUser()
         {

@@ -26,8 +26,8 @@ namespace BribeVia.Droid.Services
 		const string _tag = "NotificationsWorker";
 		const string CHANNEL_ID = "OSChannel";
 		/// <summary>
-		/// Length of each alternation slot, in the milliseconds of CurrentTimeMillis. The two
-		/// reminder kinds swap every ReminderInterval ms.
+		/// The work's period in minutes, which is also the length of each alternation slot: the
+		/// two reminder kinds swap every ReminderInterval minutes.
 		/// </summary>
 		public static long ReminderInterval = 4320;
         ComponentName _serviceComponent;
@@ -45,9 +45,9 @@ namespace BribeVia.Droid.Services
 
 		public override AndroidX.Work.ListenableWorker.Result DoWork()
 		{
-            // The returned task is not awaited. Success is reported while the outfit branch may
-            // still be loading after this method returns.
-            SetupNotifications();
+            // WorkManager runs this off the UI thread, so it waits for the notification to be
+            // posted before reporting success.
+            SetupNotifications().Wait();
 
 			return AndroidX.Work.ListenableWorker.Result.InvokeSuccess();
 		}
@@ -59,8 +59,8 @@ namespace BribeVia.Droid.Services
             Bitmap largeIcon = BitmapFactory.DecodeResource(_context.Resources, Resource.Drawable.tiger);
 
             long now = JavaSystem.CurrentTimeMillis();
-            // Gives 0 or 1. With now = 8640 it is 2 % 2 = 0; with now = 12960 it is 3 % 2 = 1.
-            var notificationsCount = (now / ReminderInterval) % 2;
+            // Gives 0 or 1, the parity of the ReminderInterval-minute slot that now falls in.
+            var notificationsCount = (now / (ReminderInterval * 60000)) % 2;
 
             // 86,400,000 ms is 24 hours. If the app was opened more recently than that, nothing is
             // posted.
