@@ -29,7 +29,7 @@ namespace BribeVia
                     return "https://closetapp.example/";
             }
         }
-        public static string FaceboookId
+        public static string FacebookId
         {
             get
             {
@@ -330,13 +330,13 @@ namespace BribeVia
 		/// </summary>
 		public static string GetCategorySection(int categoryId)
 		{
-			foreach (string item in Sections)
+			foreach (string section in Sections)
 			{
-				var children = Constants.JObjCategories[Constants.Gender][item].Children();
-				foreach (var item2 in children)
+				var children = Constants.JObjCategories[Constants.Gender][section].Children();
+				foreach (var category in children)
 				{
-					if (item2["id"].ToString() == categoryId.ToString())
-						return item;
+					if (category["id"].ToString() == categoryId.ToString())
+						return section;
 				}
 			}
 			return null;

@@ -114,8 +114,8 @@ namespace BribeVia
             var returnResult = await rootFolder.CheckExistsAsync(fileName);
             if (returnResult == ExistenceCheckResult.FileExists)
             {
-                var loginResult = await rootFolder.GetFileAsync(fileName);
-                serializedJson = await loginResult.ReadAllTextAsync();
+                var file = await rootFolder.GetFileAsync(fileName);
+                serializedJson = await file.ReadAllTextAsync();
             }
             return serializedJson;
         }

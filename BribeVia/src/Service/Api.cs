@@ -159,10 +159,10 @@ namespace BribeVia.Service
 
         public async void GetLocalToken()
         {
-            var settings = await Util.ReadFileContent(_fileName, _rootFolder);
-            if (settings != null)
+            var tokenJson = await Util.ReadFileContent(_fileName, _rootFolder);
+            if (tokenJson != null)
             {
-                UserToken = JsonConvert.DeserializeObject<Token>(settings);
+                UserToken = JsonConvert.DeserializeObject<Token>(tokenJson);
             }
         }
 
@@ -172,14 +172,14 @@ namespace BribeVia.Service
             {
                 // ReplaceExisting truncates the file on every save. A null token leaves no JSON
                 // behind, and GetLocalToken then leaves UserToken unset.
-                IFile foodSettingsFile = await _rootFolder.CreateFileAsync(_fileName, CreationCollisionOption.ReplaceExisting);
+                IFile tokenFile = await _rootFolder.CreateFileAsync(_fileName, CreationCollisionOption.ReplaceExisting);
                 if (UserToken != null)
                 {
-                    await foodSettingsFile.WriteAllTextAsync(Newtonsoft.Json.JsonConvert.SerializeObject(UserToken));
+                    await tokenFile.WriteAllTextAsync(Newtonsoft.Json.JsonConvert.SerializeObject(UserToken));
                 }
                 else
                 {
-                    await foodSettingsFile.WriteAllTextAsync(null);
+                    await tokenFile.WriteAllTextAsync(null);
                 }
             }
             catch (Exception e)

@@ -74,33 +74,33 @@ namespace BribeVia.Service
             
             // Items are appended, not replaced, so calling LoadItems twice puts duplicates in
             // every list.
-            foreach (JToken category in headwear.Children().ToList()) 
+            foreach (JToken item in headwear.Children().ToList()) 
             {
-                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(category.ToString());
+                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(item.ToString());
                 HeadwearProductItems.Add(newProductItem);
             }
             JToken topwear = itemsTopLevel["top"];
-            foreach (JToken category in topwear.Children().ToList()) 
+            foreach (JToken item in topwear.Children().ToList()) 
             {
-                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(category.ToString());
+                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(item.ToString());
                 TopProductItems.Add(newProductItem);
             }
             JToken bottom = itemsTopLevel["bottom"];
-            foreach (JToken category in bottom.Children().ToList()) 
+            foreach (JToken item in bottom.Children().ToList()) 
             {
-                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(category.ToString());
+                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(item.ToString());
                 BottomProductItems.Add(newProductItem);
             }
             JToken shoe = itemsTopLevel["shoe"];
-            foreach (JToken category in shoe.Children().ToList()) 
+            foreach (JToken item in shoe.Children().ToList()) 
             {
-                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(category.ToString());
+                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(item.ToString());
                 ShoeProductItems.Add(newProductItem);
             }
             JToken accessory = itemsTopLevel["accessory"];
-            foreach (JToken category in accessory.Children().ToList()) 
+            foreach (JToken item in accessory.Children().ToList()) 
             {
-                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(category.ToString());
+                ProductItem newProductItem = JsonConvert.DeserializeObject<ProductItem>(item.ToString());
                 AccessoryProductItems.Add(newProductItem);
             }
 

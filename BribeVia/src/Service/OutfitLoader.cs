@@ -63,8 +63,8 @@ namespace BribeVia.Service
                 
                 // Pages are zero-based, so with total_pages 3 the last page is 2 and loading stops
                 // once CurrentPageValue reaches 2.
-                int total_pages = JsonConvert.DeserializeObject<int>(obj["total_pages"].ToString());
-                if(CurrentPageValue >= total_pages - 1)
+                int totalPages = JsonConvert.DeserializeObject<int>(obj["total_pages"].ToString());
+                if(CurrentPageValue >= totalPages - 1)
                     CanLoadMoreItems = false;
                 
                 IsBusy = false;
