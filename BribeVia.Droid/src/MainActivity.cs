@@ -49,7 +49,7 @@ namespace BribeVia.Droid
         private readonly ILogService _logService = new LogService();
 
         public static TabsEnum CurrentTab = TabsEnum.Create;
-        private bool _fistTabSelect = true;
+        private bool _firstTabSelect = true;
         public static DrawerLayout DrawerLayout;
         public static NonSwipeableViewPager LeftDrawer;
 
@@ -352,13 +352,13 @@ namespace BribeVia.Droid
             // The first selection is the one the bottom bar fires when items are set or restored,
             // often position 0. Skipping it keeps a CurrentTab chosen by the "tab" extra or a
             // prior session, and OnStart then moves the pager there.
-            if (!_fistTabSelect)
+            if (!_firstTabSelect)
             {
                 CurrentTab = currentTab;
             }
 
             TabViewPager.SetCurrentItem((int)currentTab, false);
-            _fistTabSelect = false;
+            _firstTabSelect = false;
 
             SetDrawers(currentTab);
 

@@ -25,9 +25,9 @@ namespace BribeVia.Droid.Fragments
         {
         }
 
-        public CreateLeftDrawerFragment(DrawerLayout mDrawerLayout)
+        public CreateLeftDrawerFragment(DrawerLayout drawerLayout)
         {
-            _drawerLayout = mDrawerLayout;
+            _drawerLayout = drawerLayout;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

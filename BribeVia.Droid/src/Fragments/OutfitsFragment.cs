@@ -23,7 +23,7 @@ namespace BribeVia.Droid.Fragments
         /// Every constructor creates the loader, so RefreshData and OnViewCreated can use it before
         /// any load.
         /// </summary>
-        public OutfitLoader OufitsLoader;
+        public OutfitLoader OutfitsLoader;
         RecyclerView _mRecyclerView;
         RecyclerView.LayoutManager _mLayoutManager;
         OutfitRecycleAdapter _mAdapter;
@@ -35,7 +35,7 @@ namespace BribeVia.Droid.Fragments
 
         public OutfitsFragment()
         {
-            OufitsLoader = new OutfitLoader();
+            OutfitsLoader = new OutfitLoader();
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace BribeVia.Droid.Fragments
             {
                 _personalProfile = true;
             }
-            OufitsLoader = new OutfitLoader(_user);
+            OutfitsLoader = new OutfitLoader(_user);
         }
 
         public override void OnCreate(Bundle savedInstanceState)
@@ -76,20 +76,20 @@ namespace BribeVia.Droid.Fragments
             {
                 _user = JsonConvert.DeserializeObject<User>(savedInstanceState.GetString("User"));
                 _personalProfile = _user != null && Constants.OsApi.Profile != null && _user.Id == Constants.OsApi.Profile.Id;
-                OufitsLoader = _user == null ? new OutfitLoader() : new OutfitLoader(_user);
+                OutfitsLoader = _user == null ? new OutfitLoader() : new OutfitLoader(_user);
             }
 
-            await OufitsLoader.LoadMoreItems(ItemsPerPage);
+            await OutfitsLoader.LoadMoreItems(ItemsPerPage);
 
             _mLayoutManager = new LinearLayoutManager(Activity);
             _mRecyclerView = _view.FindViewById<RecyclerView>(Resource.Id.recyclerGallery);
             var layoutManager = new StaggeredGridLayoutManager(2, StaggeredGridLayoutManager.Vertical);
             _mRecyclerView.SetLayoutManager(layoutManager);
-            _mAdapter = new OutfitRecycleAdapter(OufitsLoader);
+            _mAdapter = new OutfitRecycleAdapter(OutfitsLoader);
             _mRecyclerView.SetAdapter(_mAdapter);
             _mRecyclerView.SetItemViewCacheSize(10);
 
-            _infiniteScrollListener = new OutfitInfiniteScrollListener(OufitsLoader,
+            _infiniteScrollListener = new OutfitInfiniteScrollListener(OutfitsLoader,
                 _mAdapter, layoutManager, ItemsPerPage, UpdateDataAdapter);
             _mRecyclerView.AddOnScrollListener(_infiniteScrollListener);
 
@@ -107,11 +107,11 @@ namespace BribeVia.Droid.Fragments
                 outfitListLayout.AddView(messageContainer, 1, layoutParams);
 
                 var textViewMessage = _view.FindViewById<TextView>(Resource.Id.loaded_list_message_text);
-                var loaded_list_button = _view.FindViewById<Button>(Resource.Id.loaded_list_button);
+                var loadedListButton = _view.FindViewById<Button>(Resource.Id.loaded_list_button);
 
                 textViewMessage.Text = "You don't have any outfits yet. Create your first outfit by clicking the buton bellow and then Save it.";
-                loaded_list_button.Text = "Create";
-                loaded_list_button.Click += delegate
+                loadedListButton.Text = "Create";
+                loadedListButton.Click += delegate
                 {
                     MainActivity.TabViewPager.SetCurrentItem(TabsEnum.Create, true);
                 };
@@ -137,10 +137,10 @@ namespace BribeVia.Droid.Fragments
 
         public async void RefreshData()
         {
-            OufitsLoader.ClearAllItems();
+            OutfitsLoader.ClearAllItems();
             try
             {
-                // Goes through the adapter's loader, which is the same object as OufitsLoader.
+                // Goes through the adapter's loader, which is the same object as OutfitsLoader.
                 await _mAdapter.OutfitLoader.LoadMoreItems(ItemsPerPage);
                 _mAdapter.NotifyDataSetChanged();
             }
@@ -152,7 +152,7 @@ namespace BribeVia.Droid.Fragments
 
         private void UpdateDataAdapter()
         {
-            int count = OufitsLoader.Outfits.Count;
+            int count = OutfitsLoader.Outfits.Count;
             Console.WriteLine($"{count} outfits");
             if (count > 0)
             {

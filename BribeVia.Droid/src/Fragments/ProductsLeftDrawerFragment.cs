@@ -20,9 +20,9 @@ namespace BribeVia.Droid.Fragments
         {
         }
 
-        public ProductsLeftDrawerFragment(DrawerLayout mDrawerLayout)
+        public ProductsLeftDrawerFragment(DrawerLayout drawerLayout)
         {
-            _drawerLayout = mDrawerLayout;
+            _drawerLayout = drawerLayout;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

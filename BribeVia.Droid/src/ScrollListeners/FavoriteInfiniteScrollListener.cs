@@ -24,21 +24,21 @@ namespace BribeVia.Droid.ScrollListeners
         private const int LoadNextItemsThreshold = 5;
         private readonly object _scrollLockObject = new object();
 
-        private readonly FavoriteLoader _mySimpleItemLoader;
-        private readonly FavoriteRecycleAdapter _myRecyclerAdapter;
+        private readonly FavoriteLoader _loader;
+        private readonly FavoriteRecycleAdapter _adapter;
         private readonly StaggeredGridLayoutManager _staggeredGridLayoutManager;
         private readonly int _itemsPerPage;
         private readonly Action _moreItemsLoadedCallback;
 
         public FavoriteInfiniteScrollListener(
-            FavoriteLoader mySimpleItemLoader,
-            FavoriteRecycleAdapter myRecyclerAdapter,
+            FavoriteLoader loader,
+            FavoriteRecycleAdapter adapter,
             StaggeredGridLayoutManager staggeredGridLayoutManager,
             int itemsPerPage,
             Action moreItemsLoadedCallback)
         {
-            this._mySimpleItemLoader = mySimpleItemLoader;
-            this._myRecyclerAdapter = myRecyclerAdapter;
+            this._loader = loader;
+            this._adapter = adapter;
             this._staggeredGridLayoutManager = staggeredGridLayoutManager;
             this._itemsPerPage = itemsPerPage;
             this._moreItemsLoadedCallback = moreItemsLoadedCallback;
@@ -53,39 +53,39 @@ namespace BribeVia.Droid.ScrollListeners
                 base.OnScrolled(recyclerView, dx, dy);
 
                 Int32 visibleItemCount = recyclerView.ChildCount;
-                Int32 totalItemCount = _myRecyclerAdapter.ItemCount;
+                Int32 totalItemCount = _adapter.ItemCount;
 
                 // Room for up to six spans; slots beyond the layout's span count stay -1.
-                int[] firstVisibleItemPositions = { -1, -1, -1, -1, -1, -1 };
+                int[] lastVisibleItemPositions = { -1, -1, -1, -1, -1, -1 };
                 // Takes the last span entry that holds a real position. If nothing is fully
                 // visible it yields 0, which returns early below.
-                int firstVisibleItemPosition = _staggeredGridLayoutManager.FindLastCompletelyVisibleItemPositions(firstVisibleItemPositions).LastOrDefault(item => item > -1);
+                int lastVisibleItemPosition = _staggeredGridLayoutManager.FindLastCompletelyVisibleItemPositions(lastVisibleItemPositions).LastOrDefault(item => item > -1);
 
-                if (firstVisibleItemPosition == 0)
+                if (lastVisibleItemPosition == 0)
                 {
                     return;
                 }
 
                 Console.WriteLine("totalFavoriteCount: " + totalItemCount);
-                Console.WriteLine("currentPosition: " + firstVisibleItemPosition);
+                Console.WriteLine("currentPosition: " + lastVisibleItemPosition);
                 Console.WriteLine("LoadNextFavoriteThreshold: " + LoadNextItemsThreshold);
 
                 // With 12 items and position 8, 12 - 8 = 4 <= 5, so the next page is requested.
-                if (totalItemCount - firstVisibleItemPosition <= LoadNextItemsThreshold)
+                if (totalItemCount - lastVisibleItemPosition <= LoadNextItemsThreshold)
                 {
                     Console.WriteLine("totalFavoriteCount - currentPosition <= LoadNextItemsThreshold");
                                
-                    if (_mySimpleItemLoader.CanLoadMoreItems && !_mySimpleItemLoader.IsBusy)
+                    if (_loader.CanLoadMoreItems && !_loader.IsBusy)
                     {
                         Console.WriteLine("totalFavoriteCount - currentPosition <= LoadNextOutfitThreshold");
 
                         // Marked busy before awaiting so that scroll events arriving during the
                         // load do not start a second one.
-                        _mySimpleItemLoader.IsBusy = true;
+                        _loader.IsBusy = true;
 
                         Log.Info(nameof(OutfitInfiniteScrollListener), "Load more items requested");
 
-                        await _mySimpleItemLoader.LoadMoreItems(_itemsPerPage);
+                        await _loader.LoadMoreItems(_itemsPerPage);
 
                         if (_moreItemsLoadedCallback != null)
                         {

@@ -9,21 +9,21 @@ namespace BribeVia.Droid.ScrollListeners
     // Asks the product loader for the next page near the end of the grid.
     public class ProductItemInfiniteScrollListener : InfiniteScrollListener
     {
-        private readonly ProductItemLoader _mySimpleItemLoader;
+        private readonly ProductItemLoader _loader;
 
         public ProductItemInfiniteScrollListener(
-            ProductItemLoader mySimpleItemLoader,
-            ProductItemRecycleAdapter myRecyclerAdapter,
+            ProductItemLoader loader,
+            ProductItemRecycleAdapter adapter,
             StaggeredGridLayoutManager staggeredGridLayoutManager,
             int itemsPerPage,
             Action moreItemsLoadedCallback)
-            : base(myRecyclerAdapter, staggeredGridLayoutManager, itemsPerPage, moreItemsLoadedCallback)
+            : base(adapter, staggeredGridLayoutManager, itemsPerPage, moreItemsLoadedCallback)
         {
-            _mySimpleItemLoader = mySimpleItemLoader;
+            _loader = loader;
         }
 
-        protected override bool CanLoadMoreItems => _mySimpleItemLoader.CanLoadMoreItems && !_mySimpleItemLoader.IsBusy;
+        protected override bool CanLoadMoreItems => _loader.CanLoadMoreItems && !_loader.IsBusy;
 
-        protected override Task LoadMoreItems(int itemsPerPage) => _mySimpleItemLoader.LoadMoreItems(itemsPerPage);
+        protected override Task LoadMoreItems(int itemsPerPage) => _loader.LoadMoreItems(itemsPerPage);
     }
 }

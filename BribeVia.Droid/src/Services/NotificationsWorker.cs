@@ -106,14 +106,14 @@ namespace BribeVia.Droid.Services
                 }
                 else
                 {
-                    Outfit _outfit = null;
+                    Outfit outfit = null;
                     try
                     {
                         // Any failure here, including an empty outfit list, is logged by the
                         // catches below, and no notification is posted.
-                        _outfit = await GetOutfitAsync();
+                        outfit = await GetOutfitAsync();
                         _title = "Can you improve this outfit?";
-                        _message = _outfit.Title;
+                        _message = outfit.Title;
                        
                         // GetActivities builds a back stack with the last intent on top, so Back
                         // from OutfitActivity lands on MainActivity.
@@ -121,7 +121,7 @@ namespace BribeVia.Droid.Services
                         parentIntent.SetFlags(ActivityFlags.NewTask);
 
                         Intent childIntent = new Intent(_context, typeof(OutfitActivity));
-                        childIntent.PutExtra("Outfit", JsonConvert.SerializeObject(_outfit));
+                        childIntent.PutExtra("Outfit", JsonConvert.SerializeObject(outfit));
                         childIntent.PutExtra("isNotification", JsonConvert.SerializeObject(true));
 
                         _pending = PendingIntent.GetActivities(_context, 0, new Android.Content.Intent[] { parentIntent, childIntent }, PendingIntentFlags.OneShot);
@@ -178,14 +178,14 @@ namespace BribeVia.Droid.Services
         /// </summary>
         async Task<Outfit> GetOutfitAsync()
         {
-            OutfitLoader oufitsLoader = new OutfitLoader();
-            await oufitsLoader.LoadMoreItems(36);
+            OutfitLoader outfitsLoader = new OutfitLoader();
+            await outfitsLoader.LoadMoreItems(36);
 
             var random = new Random();
 
             // Next(Count) yields 0..Count-1, so any outfit of the page can be picked. With no
             // outfits the index is out of range, and the caller catches it.
-            return oufitsLoader.Outfits[random.Next(oufitsLoader.Outfits.Count)];
+            return outfitsLoader.Outfits[random.Next(outfitsLoader.Outfits.Count)];
         }
 	}
 }
