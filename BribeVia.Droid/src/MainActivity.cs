@@ -133,7 +133,7 @@ namespace BribeVia.Droid
                 }
             }
 
-            var view = (RelativeLayout)LayoutInflater.From(this).Inflate(Resource.Layout.main_activity, null);
+            var view = LayoutInflater.From(this).Inflate(Resource.Layout.main_activity, null);
             SetContentView(view);
 
             // An outfit passed as JSON in the "Outfit" extra is kept in the static OutfitToLoad
@@ -172,7 +172,7 @@ namespace BribeVia.Droid
 
             LeftDrawer = FindViewById<NonSwipeableViewPager>(Resource.Id.left_drawer);
 
-            TabViewPager = (AppTabViewPager)FindViewById<ViewPager>(Resource.Id.view_pager);
+            TabViewPager = FindViewById<AppTabViewPager>(Resource.Id.view_pager);
 
             SetUpLeftDrawerViewPager(LeftDrawer);
             SetUpViewPager(TabViewPager);

@@ -78,7 +78,7 @@ namespace BribeVia.Droid
             SupportActionBar.SetDisplayShowHomeEnabled(true);
 
             _mRecyclerView = FindViewById<RecyclerView>(Resource.Id.recycler_view);
-            var staggeredGridLayoutManager = new StaggeredGridLayoutManager(2, 1);
+            var staggeredGridLayoutManager = new StaggeredGridLayoutManager(2, StaggeredGridLayoutManager.Vertical);
             _mRecyclerView.SetLayoutManager(staggeredGridLayoutManager);
             _mRecyclerView.SetAdapter(_mAdapter);
             _mRecyclerView.SetItemViewCacheSize(30);

@@ -49,8 +49,7 @@ namespace BribeVia
 						// A non-success status does not throw, so it ends the retry loop and
 						// leaves jsonString null.
 						if (response.IsSuccessStatusCode) {
-							string returnedData = await response.Content.ReadAsStringAsync ().ConfigureAwait (false);
-							jsonString = returnedData;
+							jsonString = await response.Content.ReadAsStringAsync ().ConfigureAwait (false);
 						}
 					});
 			}catch(Exception ex)

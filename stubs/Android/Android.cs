@@ -31,7 +31,7 @@ namespace Android.OS
         public ICollection<string> KeySet() => Map.Keys;
     }
 
-    public enum BuildVersionCodes { P = 28 }
+    public enum BuildVersionCodes { O = 26, P = 28 }
 
     public static class Build
     {

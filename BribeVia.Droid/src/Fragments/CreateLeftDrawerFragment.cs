@@ -44,9 +44,7 @@ namespace BribeVia.Droid.Fragments
             // setting list adapter
             expListView.SetAdapter(_menuAdapter);
 
-            ExpandableListView navigationMenu =
-                view.FindViewById<ExpandableListView>(Resource.Id.lvExp);
-            navigationMenu.ChildClick += (sender, e) =>
+            expListView.ChildClick += (sender, e) =>
             {
                 // Group and child positions index the women's sections directly, so the menu must
                 // list them in the same order.
@@ -57,10 +55,10 @@ namespace BribeVia.Droid.Fragments
             };
             // ListView Group expanded listener
 
-            navigationMenu.GroupExpand += (sender, e) =>
+            expListView.GroupExpand += (sender, e) =>
             {
                 if (_lastExpandedPosition != -1 && e.GroupPosition != _lastExpandedPosition){
-                    navigationMenu.CollapseGroup(_lastExpandedPosition);
+                    expListView.CollapseGroup(_lastExpandedPosition);
                 }
                 _lastExpandedPosition = e.GroupPosition;
             };

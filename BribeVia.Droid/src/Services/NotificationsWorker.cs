@@ -72,7 +72,7 @@ namespace BribeVia.Droid.Services
 
                 // Commit writes this reminder's time to "notificationLog" synchronously, before
                 // either notification is built.
-                _context.GetSharedPreferences("MyPrefsFile", 0).Edit().PutLong("notificationLog", now).Commit();
+                _context.GetSharedPreferences(MainActivity.PrefsName, FileCreationMode.Private).Edit().PutLong("notificationLog", now).Commit();
 
                 if (notificationsCount == 1)
                 {
@@ -158,7 +158,7 @@ namespace BribeVia.Droid.Services
         {
             // Channels exist only from API 26. On older versions the channel ID passed to the
             // builder is ignored.
-            if (((int)Build.VERSION.SdkInt) < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 return;
             }

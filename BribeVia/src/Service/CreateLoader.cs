@@ -39,7 +39,7 @@ namespace BribeVia.Service
         public async Task LoadItems()
         {
             // Only counts calls; the page number is not used when building the item lists.
-            CurrentPageValue = ++CurrentPageValue;
+            ++CurrentPageValue;
 
             _productsUrl = "";
             

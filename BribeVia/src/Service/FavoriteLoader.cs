@@ -65,8 +65,7 @@ namespace BribeVia.Service
 				foreach (JToken item in results)
 				{
 					// Only products carry an "asin" field; items without one are read as outfits.
-					Newtonsoft.Json.Linq.JToken asinToken = item["asin"];
-					if (asinToken == null)
+					if (item["asin"] == null)
 					{
 						ItemCards.Add(JsonConvert.DeserializeObject<Outfit>(item.ToString()));
 					}

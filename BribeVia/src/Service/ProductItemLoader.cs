@@ -40,7 +40,7 @@ namespace BribeVia.Service
         {
 		    try
 		    {	    
-			    CurrentPageValue = ++CurrentPageValue;
+			    ++CurrentPageValue;
 			    
 			    // Categories are sent as one comma-separated value, e.g. {"a","b"} becomes
 			    // cat=a,b.
