@@ -76,7 +76,7 @@ namespace BribeVia.Server
                 return list.Skip(page * limit).Take(limit).ToList();
             }
             // Answers are built and serialized under one lock, as requests run concurrently.
-            void Get(string path, Func<HttpContext, object> f, string method = "GET") => app.MapMethods(path, new[] { method }, (HttpContext c) =>
+            void Map(string path, Func<HttpContext, object> f, string method = "GET") => app.MapMethods(path, new[] { method }, (HttpContext c) =>
             {
                 lock (d)
                 {
@@ -84,7 +84,7 @@ namespace BribeVia.Server
                     return r as IResult ?? Results.Text(JsonSerializer.Serialize(r), "application/json");
                 }
             });
-            void Auth(string path, Func<HttpContext, UserRow, object> f) => Get(path, c =>
+            void Auth(string path, Func<HttpContext, UserRow, object> f) => Map(path, c =>
                 access.TryGetValue(Q(c, "access_token"), out var t) && t.Expires > DateTime.UtcNow ? f(c, U(t.User)) : Results.Unauthorized());
             object Issue(int user)
             {
@@ -95,39 +95,39 @@ namespace BribeVia.Server
             }
 
             // Token requests are POSTs whose fields come in a form body, as OAuth 2 asks.
-            Get("/oauth/v2/token/facebook", c => Q(c, "grant_type") == "password" && d.Users.Find(u => u.Username == Q(c, "username") && u.Password == Q(c, "password")) is UserRow u
+            Map("/oauth/v2/token/facebook", c => Q(c, "grant_type") == "password" && d.Users.Find(u => u.Username == Q(c, "username") && u.Password == Q(c, "password")) is UserRow u
                 ? Issue(u.Id) : Results.BadRequest(new { error = "invalid_grant" }), "POST");
-            Get("/oauth/v2/token", c => Q(c, "grant_type") == "refresh_token" && refresh.Remove(Q(c, "refresh_token"), out var u)
+            Map("/oauth/v2/token", c => Q(c, "grant_type") == "refresh_token" && refresh.Remove(Q(c, "refresh_token"), out var u)
                 ? Issue(u) : Results.BadRequest(new { error = "invalid_grant" }), "POST");
             Auth("/api/user", (c, u) => new { id = u.Id });
-            Get("/user/{id:int}", c => U(int.Parse(R(c, "id"))) is UserRow u ? new
+            Map("/user/{id:int}", c => U(int.Parse(R(c, "id"))) is UserRow u ? new
             {
                 user = new { id = u.Id, username = u.Username, followers = d.Users.Where(x => x.Following.Contains(u.Id)).Select(Ref), following = u.Following.Select(i => Ref(U(i))) },
                 favorites = Favs(u.Id).Select(Fav)
             } : Results.NotFound());
-            Get("/user/{id:int}/favorites", c => new
+            Map("/user/{id:int}/favorites", c => new
             {
                 favorites_objects = Page(c, Favs(int.Parse(R(c, "id"))).Select(f => f.Object == "outfit" ? Outfit(B(c), d.Outfits.Find(o => o.Id == f.Object_id)) : Item(B(c), P(f.Object_id))), out _)
             });
-            Get("/json/outfits", c =>
+            Map("/json/outfits", c =>
             {
                 var user = N(c, "user", 0);
                 var list = Page(c, d.Outfits.Where(o => user == 0 || o.User == user).OrderByDescending(o => o.Created), out var pages);
                 return new { outfits = list.Select(o => Outfit(B(c), o)), total_pages = pages };
             });
             // Discover puts the most favourited outfits first, then the newest.
-            Get("/json/discover", c => new
+            Map("/json/discover", c => new
             {
                 cards = Page(c, d.Outfits.OrderByDescending(o => d.Favorites.Count(f => f.Object == "outfit" && f.Object_id == o.Id)).ThenByDescending(o => o.Created), out _).Select(o => Outfit(B(c), o))
             });
-            Get("/json/items", c =>
+            Map("/json/items", c =>
             {
                 var cats = Q(c, "cat").Split(',', StringSplitOptions.RemoveEmptyEntries);
                 var all = d.Products.Where(p => cats.Length == 0 || cats.Contains(p.Cat.ToString()));
                 all = Q(c, "sort") == "bestselling" ? all.OrderBy(p => p.Rank) : all.OrderByDescending(p => p.Created);
                 return new { items = Page(c, all, out _).Select(p => Item(B(c), p)) };
             });
-            Get("/", c => new
+            Map("/", c => new
             {
                 items = d.Sections.ToDictionary(s => s.Key == "shoes" ? "shoe" : s.Key, s => d.Products.Where(p => s.Value.ContainsKey(p.Cat.ToString())).Select(p => Item(B(c), p)))
             });
@@ -165,7 +165,7 @@ namespace BribeVia.Server
                     u.Following.Add(id);
                 return new { following = u.Following.Select(i => Ref(U(i))) };
             });
-            Get("/images/{name}", c => images.TryGetValue(R(c, "name"), out var png) ? Results.Bytes(png, "image/png") : Results.NotFound());
+            Map("/images/{name}", c => images.TryGetValue(R(c, "name"), out var png) ? Results.Bytes(png, "image/png") : Results.NotFound());
             return app;
         }
     }
